@@ -1,0 +1,23 @@
+// Stand-in for the Unity engine, written for this game's calls: Unity's Vector2.
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Vector2
+    {
+        public float x;
+        public float y;
+
+        public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+        public static Vector2 zero { get { return new Vector2(0F, 0F); } }
+
+        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture.NumberFormat, "({0:F1}, {1:F1})", x, y);
+        }
+    }
+}
