@@ -38,6 +38,11 @@ namespace UnityEngine
         public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
 
         /// <summary>Exact comparison of x, y, width and height.</summary>
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= m_XMin && point.x < m_XMin + m_Width && point.y >= m_YMin && point.y < m_YMin + m_Height;
+        }
+
         public static bool operator ==(Rect lhs, Rect rhs)
         {
             return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;
