@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The numbers a level's scene needs that no code gives, one table per level id: how many members
+/// each of its LevelBaseN's `&lt;prefix&gt;List` fields holds (the scene's &lt;prefix&gt;1..n), and the
+/// tags of the elements that need them ("break", or "fw" with the name of the element the hit is
+/// passed to). Worked out from the level scripts; the comment says where from.
+/// </summary>
+public static class LevelTables
+{
+    public class Table
+    {
+        public Dictionary<string, int> lists = new Dictionary<string, int>();
+        public Dictionary<string, Tag[]> tags = new Dictionary<string, Tag[]>();
+    }
+
+    public static Tag forward(string target) { return new Tag { name = "fw", properties = new[] { target } }; }
+
+    public static readonly Dictionary<int, Table> levels = new Dictionary<int, Table> {
+        // gList: the 25-entry masks; bpPlacementList: 12 slots (comment on weightsCorrectMask);
+        // item_bpList: bp1..bp5 (Items enum); bList: b1..b4; camUpViaList: the via path to camUp.
+        [5] = new Table { lists = { ["b"] = 4, ["bpPlacement"] = 12, ["camUpVia"] = 2, ["g"] = 25, ["item_bp"] = 5 } },
+        // Every member is also a field: gateFirstRot_1..7, gateSecondRot_1..20, l1..4, p1c1..4, p2c1..4, r1..4.
+        [8] = new Table { lists = { ["gateFirstRot_"] = 7, ["gateSecondRot_"] = 20, ["l"] = 4, ["p1c"] = 4, ["p2c"] = 4, ["r"] = 4 } },
+        // monolith1..21 (13-15 are not named; 14 is monolithstatic14), placedStick2..19 by slot number.
+        [9] = new Table { lists = { ["monolith"] = 21, ["placedStick"] = 19 } },
+        // g/h/j/b: the 9 slots of a hintMap row (hintMap[row * 9 + i]); blinkShort/Long1..4.
+        [10] = new Table { lists = { ["blinkLong"] = 4, ["blinkShort"] = 4, ["b"] = 9, ["g"] = 9, ["h"] = 9, ["j"] = 9 } },
+        // Pillars p1c..p4c 1..5 (3 unnamed), laser1..4, rotators r1..4 (r1 unnamed).
+        [11] = new Table { lists = { ["laser"] = 4, ["p1c"] = 5, ["p2c"] = 5, ["p3c"] = 5, ["p4c"] = 5, ["r"] = 4 } },
+        // hand1..3, item_symbol1..6 (the six symbol slots), upS1..7; symbolFw passes taps to item_symbol3.
+        [12] = new Table { lists = { ["hand"] = 3, ["item_symbol"] = 6, ["upS"] = 7 }, tags = { ["symbolFw"] = new[] { forward("item_symbol3") } } },
+        // b1..3, fd1..4, k1o..k4o 1..20 (the cells of each 20-cell puzzle), LRotation1..6.
+        [13] = new Table { lists = { ["b"] = 3, ["fd"] = 4, ["k1o"] = 20, ["k2o"] = 20, ["k3o"] = 20, ["k4o"] = 20, ["LRotation"] = 6 } },
+        // ball1r1..3, k1b..k4b 1..4.
+        [14] = new Table { lists = { ["ball1r"] = 3, ["k1b"] = 4, ["k2b"] = 4, ["k3b"] = 4, ["k4b"] = 4 } },
+        // b/r/rs: 9 swinging stones (stamps has 9); c: 5 pie slots (placed); ss: 18 scales pans;
+        // item_pie1..5, lock1..4, rotatorHint1..3, blinkShort/Long1..4.
+        [15] = new Table { lists = { ["blinkLong"] = 4, ["blinkShort"] = 4, ["b"] = 9, ["c"] = 5, ["item_pie"] = 5, ["lock"] = 4, ["r"] = 9, ["rotatorHint"] = 3, ["rs"] = 9, ["ss"] = 18 } },
+        // LevelBase17 has no lists.
+        [17] = new Table(),
+        // The auto-camera view: autoCamera and the notes only.
+        [102] = new Table(),
+    };
+}
