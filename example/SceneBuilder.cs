@@ -25,6 +25,18 @@ public static class SceneBuilder
 
     public static GameObject level, mainCamera, canvas;
 
+    /// <summary>
+    /// A fresh start, as a newly launched game: the engine cleared (EngineHost.Reset), and the
+    /// game's once-only set-ups redone on next use: AudioPlayer's sources (on the object Reset
+    /// destroyed) and the save (a new one, not the file a former run wrote).
+    /// </summary>
+    public static void reset()
+    {
+        EngineHost.Reset();
+        typeof(AudioPlayer).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        PlayerSave.current = new PlayerSave();
+    }
+
     /// <summary>Registers the level's scene ("Level" + id) and GameUI, and loads the level as the engine opens it.</summary>
     public static void load(int levelId)
     {
@@ -77,8 +89,8 @@ public static class SceneBuilder
         Mesh cube = cubeMesh();
         Material material = new Material(Shader.Find("Standard")) { name = "Default" };
         List<string> gridNames = names.Where(n => !isCamera(n)).ToList();
-        int columns = Mathf.CeilToInt(Mathf.Sqrt(gridNames.Count * GridArea.width / GridArea.height));
-        int rows = Mathf.CeilToInt(gridNames.Count / (float)Math.Max(columns, 1));
+        int columns = (int)Math.Ceiling(Math.Sqrt(gridNames.Count * GridArea.width / GridArea.height));
+        int rows = (int)Math.Ceiling(gridNames.Count / (float)Math.Max(columns, 1));
         float cell = Math.Min(GridArea.width / Math.Max(columns, 1), GridArea.height / Math.Max(rows, 1));
         float tan = Mathf.Tan(Fov * 0.5f * Mathf.Deg2Rad);
         // The cube is a third of a cell wide on the screen.
@@ -106,7 +118,7 @@ public static class SceneBuilder
                 // Cell centres row by row from the top left; the element's state moves it straight
                 // away from the camera, so it stays at its screen point.
                 int index = gridNames.IndexOf(name);
-                float sx = GridArea.x + (index % columns + 0.5f) * cell, sy = GridArea.yMax - (index / columns + 0.5f) * cell;
+                float sx = GridArea.x + (index % columns + 0.5f) * cell, sy = GridArea.y + GridArea.height - (index / columns + 0.5f) * cell;
                 Vector3 position = new Vector3((sx / ScreenWidth * 2f - 1f) * tan * ScreenWidth / ScreenHeight, (sy / ScreenHeight * 2f - 1f) * tan, 1f) * GridDepth;
                 obj.transform.localPosition = position;
                 obj.transform.localScale = Vector3.one * size;
@@ -167,7 +179,7 @@ public static class SceneBuilder
     {
         List<Vector3> vertices = new List<Vector3>();
         List<int> triangles = new List<int>();
-        Vector3[] normals = { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back };
+        Vector3[] normals = { Vector3.right, -Vector3.right, Vector3.up, -Vector3.up, Vector3.forward, -Vector3.forward };
         foreach (Vector3 n in normals) {
             Vector3 u = new Vector3(n.y, n.z, n.x), v = Vector3.Cross(n, u);
             int start = vertices.Count;

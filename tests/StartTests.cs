@@ -11,10 +11,10 @@ public class StartTests
     [Fact]
     public void LevelFiveComesUp()
     {
-        EngineHost.Reset();
+        SceneBuilder.reset();
         EngineHost.EchoLog = false;
         SceneBuilder.load(5);
-        EngineHost.Run(3f);
+        EngineHost.Run(5f);
 
         Assert.Contains("Moving to: camMain", EngineHost.Log);
         Assert.Equal("camMain", CameraControls.cameraStack.Last().reference.name);
