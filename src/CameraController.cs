@@ -28,4 +28,4 @@ public enum InteractionEventType { Drag, DragEnd, Up, Update }
 
 public enum FingerState { Down, Up, Moving, None }
 
-public enum CameraType { Fixed, LookX50, LookX100, LookX200, LookYP40, LookX360, LookCraneHorizontal, LookCraneFree }
+public enum CameraType { Fixed, LookX50, LookX100, LookX200, LookYP40, LookX360, LookCraneHorizontal, LookCraneFree, LookX180, LookY180 }

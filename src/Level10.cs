@@ -223,7 +223,7 @@ public class Level10 : LevelBase10 {
 	}
 
 	public static void processEvent(InteractionEventType type) {
-		if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd) {
+		if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
 			var end = type == InteractionEventType.DragEnd;
 			if (receiver.focused) {
 				// Drag is inverted and halved for the receiver. gate2 and gate3 always move
@@ -413,8 +413,8 @@ public class Level10 : LevelBase10 {
 		}
 		if (type == InteractionEventType.Update) {
 			// blinks off after signaling
-			foreach (var b in blinkShortList) if (b.current == 1) LevelBase.stampNow(b, -3);
-			foreach (var b in blinkLongList) if (b.current == 1) LevelBase.stampNow(b, -3);
+			foreach (var blink in blinkShortList) if (blink.current == 1) LevelBase.stampNow(blink, -3);
+			foreach (var blink in blinkLongList) if (blink.current == 1) LevelBase.stampNow(blink, -3);
 
 			// gate2 state control
 			if (!gate2Proxy.focused && gate2.current > .5f) {

@@ -211,7 +211,7 @@ public class Level11 : LevelBase11
     // -------------------------------------------------------------------
     public static void processEvent(InteractionEventType type)
     {
-        if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd)
+        if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd)
         {
             bool commit = (type == InteractionEventType.DragEnd);
 

@@ -236,7 +236,7 @@ public class Level12 : LevelBase12 {
 		//limit their range
 		//set the corresponding state
 		//(constantly poll state to move other elements with this one)
-		if(type == InteractionEventType.Click || type == InteractionEventType.DragEnd) {
+		if(type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
 			// A drag end counts as a flick, so the element keeps moving. A click moves it only by
 			// the drag difference.
 			bool flick = (type == InteractionEventType.DragEnd);

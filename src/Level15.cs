@@ -197,7 +197,7 @@ public class Level15 : LevelBase15 {
 	private static bool handleTimedSignal(InteractionEventType type, Element button, 
 			ref float signal, ref float[] signals, ref int[] signalKeys, Element blinkShort, Element blinkLong) {
 
-		if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd) {
+		if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
 
 			bool ended = type == InteractionEventType.DragEnd;
 
@@ -279,7 +279,7 @@ public class Level15 : LevelBase15 {
 			LevelBase.solveQuest("SolveSimon4");
 		}
 
-		if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd) {
+		if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
 
 			bool ended = type == InteractionEventType.DragEnd;
 

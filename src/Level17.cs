@@ -778,7 +778,7 @@ public class Level17 : LevelBase17
 	public static void processEvent(InteractionEventType type) {
 		// The launch handles follow vertical drag scaled by 0.4. A puzzle starts only on DragEnd,
 		// when the handle is past 0.75 and the camera on top of the stack is that puzzle's camera.
-		if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd) {
+		if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
 			bool isDragend = type == InteractionEventType.DragEnd;
 
 			if (p1start.focused) {

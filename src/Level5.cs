@@ -390,7 +390,7 @@ public class Level5 : LevelBase5
 	public static void processEvent(InteractionEventType type)
 	{
 		//Dragging a lever moves it up/down
-		if (type == InteractionEventType.DragBegin || type == InteractionEventType.DragEnd)
+		if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd)
 		{
 			//Start dragging limiting thing
 			bool stopDrag = type == InteractionEventType.DragEnd;

@@ -33,7 +33,7 @@ public class Level8 : LevelBase8
         initQuests(quests, quests);
 
         camMain.cameraType = CameraType.LookX50;
-        camFinalRing.cameraType = camStepsSecondRing.cameraType = camSecondRingPuzzle.cameraType = CameraType.LookFixed;
+        camFinalRing.cameraType = camStepsSecondRing.cameraType = camSecondRingPuzzle.cameraType = CameraType.Fixed;
 
         portalZoom.usable = item_chestKeyFloor.usable = portalCoverKeyhole.usable = false;
         smallBallLaserLeft.visible = smallBallLaserRight.visible = false;

@@ -163,7 +163,7 @@ public class Level9 : LevelBase9
         }
 
         RightSideZoom.usable = chestZoom.usable = false;
-        camMain.cameraType = camInner.cameraType = CameraType.Normal;
+        camMain.cameraType = camInner.cameraType = CameraType.Fixed;
         boxPuzzleZoomInside.usable = false;
 
         LevelBase.portalParticles = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("PortalParticles"));
