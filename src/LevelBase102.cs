@@ -1,0 +1,12 @@
+/// <summary>
+/// The elements of level id 102, which has no level script: autoCamera, the view CameraControls
+/// pushes for it, and the notes. initLevel registers them through CameraControls.registerElement.
+/// </summary>
+public class LevelBase102 : LevelBase {
+	public static Element
+		autoCamera, note1, note2, note3;
+
+	public static void initLevel() {
+		LevelElements.register(typeof(LevelBase102));
+	}
+}
