@@ -14,7 +14,7 @@ public struct ObjectFrame
     public Vector3 scale;
 }
 
-public enum RepeatMode { Clamp, Repeat}
+public enum RepeatMode { Clamp, Repeat, LoopUntilStamped }
 
 /// <summary>
 /// Replays a recorded walkthrough on a hidden copy of the level. All state is static, so only one
