@@ -321,7 +321,7 @@ public class LevelBase : MonoBehaviour {
     /// <summary>
     /// Each pair's sound plays on a free 2D source, which the pairs share.
     /// </summary>
-    public static void initMovementSounds(CameraPairSound[] sounds) {
+    public static void initMovementSounds(params CameraPairSound[] sounds) {
         movementSounds = sounds;
         foreach (CameraPairSound pair in sounds) {
             pair.sound.source = AudioPlayer.getFree2DSource();
