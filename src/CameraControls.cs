@@ -631,7 +631,7 @@ public class CameraControls : MonoBehaviour {
         actionCameraSignal.delay = delay;
     }
 
-    public static void pushCamera(Element cameraElement, Element[] via, float speed = 1f) {
+    public static void pushCamera<T>(Element cameraElement, T[] via, float speed = 1f) where T : Element {
         // Don't push same camera twice to the stack
         if (escapeCamera.reference == cameraElement) {
             return;

@@ -244,7 +244,7 @@ public class Level11 : LevelBase11
 
             if (item_chestKeyFloor.focused)
             {
-                CameraControls.takeItem(item_chestKeyFloor);
+                CameraControls.takeItem(item_chestKeyFloor, (int)Items.Key);
 
                 LevelBase.solveQuest("GetKey");
             }
