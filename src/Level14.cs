@@ -544,7 +544,7 @@ public class Level14 : LevelBase14
 				LevelBase.stampNow(receiverEyeActive, 1, 0f);
 			}
 
-			if (waitForTimer(ref dShowKeyCamera, 3.5f))
+			if (waitForTimer(ref dShowKeyCamera, 3.5f, true))
 			{
 				CameraControls.showActionCamera(camActionChest, 2.5f, 0f);
 				stampNow(portalBridge, 1f, 0.75f);
