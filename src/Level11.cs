@@ -211,7 +211,7 @@ public class Level11 : LevelBase11
     // -------------------------------------------------------------------
     public static void processEvent(InteractionEventType type)
     {
-        if (type == InteractionEventType.Down || type == InteractionEventType.DragEnd)
+        if (type == InteractionEventType.Drag || type == InteractionEventType.DragEnd)
         {
             bool commit = (type == InteractionEventType.DragEnd);
 
@@ -244,7 +244,7 @@ public class Level11 : LevelBase11
 
             if (item_chestKeyFloor.focused)
             {
-                CameraControls.takeItem(item_chestKeyFloor);
+                CameraControls.takeItem(item_chestKeyFloor, (int)Items.Key);
 
                 LevelBase.solveQuest("GetKey");
             }
