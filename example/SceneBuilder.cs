@@ -26,14 +26,12 @@ public static class SceneBuilder
     public static GameObject level, mainCamera, canvas;
 
     /// <summary>
-    /// A fresh start, as a newly launched game: the engine cleared (EngineHost.Reset), and the
-    /// game's once-only set-ups redone on next use: AudioPlayer's sources (on the object Reset
-    /// destroyed) and the save (a new one, not the file a former run wrote).
+    /// A fresh start: the scenes cleared (EngineHost.Reset) and a new save, not the file a former
+    /// run wrote.
     /// </summary>
     public static void reset()
     {
         EngineHost.Reset();
-        typeof(AudioPlayer).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         PlayerSave.current = new PlayerSave();
     }
 

@@ -137,13 +137,15 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object and clears time, input, logs and cached resources.</summary>
+        /// <summary>
+        /// Destroys the objects of every scene and clears time, input, logs and cached resources.
+        /// Objects kept by DontDestroyOnLoad stay, as they do for the whole run of the game.
+        /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in Engine.allObjects.Where(o => o.transform.parent == null).ToList()) {
+            foreach (GameObject go in Engine.allObjects.Where(o => o.transform.parent == null && !o.dontDestroyOnLoad).ToList()) {
                 Engine.destroyNow(go);
             }
-            Engine.allObjects.Clear();
             Engine.pendingDestroy.Clear();
             sceneBuilders.Clear();
             SceneManagement.SceneManager.loaded.Clear();
