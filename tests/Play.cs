@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays a level's scene as a person does, through the real input path: a tap is the mouse down
+/// over the element as the camera sees it, a frame, the mouse up; a drag moves the mouse between
+/// frames; waiting runs frames. Shared by every test that plays a level.
+/// </summary>
+public static class Play
+{
+    /// <summary>Starts the level from a fresh engine and save, past its opening fade.</summary>
+    public static void start(int levelId)
+    {
+        SceneBuilder.reset();
+        EngineHost.EchoLog = false;
+        SceneBuilder.load(levelId);
+        wait(2f);
+    }
+
+    public static void tap(string name) { tapAt(SceneBuilder.screenPoint(name)); }
+
+    public static void tap(Element element) { tapAt(SceneBuilder.screenPoint(element)); }
+
+    public static void tapAt(Vector2 point)
+    {
+        EngineHost.SetMouse(point);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
+    /// <summary>Presses on the element and moves the finger by delta (pixels) over the given frames.</summary>
+    public static void drag(Element element, Vector2 delta, int frames = 10) { dragAt(SceneBuilder.screenPoint(element), delta, frames); }
+
+    public static void dragAt(Vector2 from, Vector2 delta, int frames = 10)
+    {
+        EngineHost.SetMouse(from);
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        for (int i = 1; i <= frames; i++) {
+            EngineHost.SetMouse(from + delta * ((float)i / frames));
+            EngineHost.Frame();
+        }
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
+    public static void wait(float seconds) { EngineHost.Run(seconds); }
+}
