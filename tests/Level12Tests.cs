@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using L = LevelBase12;
+
+/// <summary>
+/// Level 12 played to its portal: the ground puzzle frees the ring that opens the front door, the
+/// raiser lifts the rock and the lift activator opens the elevator, the elevator lever's three
+/// zones raise, stop and lower it, the top raiser and holder lower the chest, the hands and the
+/// spinners free the last symbols, the symbols in order free the chest key, and the chest gives
+/// the portal key.
+/// </summary>
+public class Level12Tests
+{
+    static void solves(string quest, Action moves)
+    {
+        Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    /// <summary>Selects the inventory slot holding the item and taps the element to use it on.</summary>
+    static void use(int itemId, Element target)
+    {
+        int slot = Array.FindIndex(CameraControls.inventory, item => item != null && item.itemId == itemId);
+        Play.tapAt(InGameUI.slots[slot].GetComponent<RectTransform>().position);
+        Play.tap(target);
+    }
+
+    static void takeNote(Element note, int bit)
+    {
+        Play.tap(note);
+        Play.wait(1.2f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        Play.wait(1f);
+        Assert.NotEqual(0, PlayerSave.current.notesCollected[11] & bit);
+    }
+
+    static string camera() { return CameraControls.cameraStack.Last().reference.name; }
+
+    [Fact]
+    public void PlaysToThePortal()
+    {
+        const int key = 0, chestKey = 1, ring = 2, symbol1 = 3, raiser = 9;
+        Play.start(12);
+        Play.tap(L.note2Rock);
+        Play.wait(1.2f);
+        takeNote(L.note2, 2);
+
+        solves("GetSymbol4", () => Play.tap(L.item_symbol4));
+        // The ring stays put until the ground puzzle lifts p4.
+        Play.tap(L.item_ringKeyPickup);
+        Assert.True(L.item_ringKeyPickup.visible);
+        solves("GetRing", () => {
+            Play.tap(L.groundPuzzleZoom);
+            Play.wait(1f);
+            Play.drag(L.p1, new Vector2(0f, -150f));
+            Play.tap(L.item_ringKeyPickup);
+        });
+        Play.tap(L.insideZoom);
+        Play.wait(1f);
+        Assert.Equal("camGroundPuzzle", camera());
+        solves("OpenDoor", () => use(ring, L.screw));
+        solves("GetRaiser", () => Play.tap(L.item_raiserPickup));
+        solves("OpenElevatorCover", () => {
+            Play.tap(L.insideZoom);
+            Play.wait(1f);
+            Play.tap(L.leftMachineZoom);
+            Play.wait(1f);
+            use(raiser, L.placeRaiser);
+            Play.drag(L.leftRaiserP, new Vector2(0f, -150f));
+            Assert.True(L.rock.current > 0.7f);
+            Play.drag(L.liftActivator, new Vector2(100f, 0f));
+            Play.wait(0.5f);
+        });
+        Play.wait(3f);
+        // Taking the raiser back drops the rock.
+        Play.tap(L.raiserLeft);
+        Play.wait(0.5f);
+        Assert.Equal(0f, L.rock.current);
+        solves("GetSymbol6", () => Play.tap(L.item_symbol6));
+        solves("GetSymbol3", () => Play.tap(L.symbolFw));
+
+        // The elevator lever: up raises the elevator, the middle stops it, down lowers it.
+        Play.tap(L.insideZoom);
+        Play.wait(1f);
+        Play.drag(L.elevatorLever, new Vector2(0f, 32f));
+        Play.wait(3f);
+        Play.tap(L.topChestZoom);
+        Play.wait(1f);
+        Assert.Equal("camInside", camera());
+        Play.drag(L.elevatorLever, new Vector2(0f, -16f));
+        float stopped = L.elevator.current;
+        Play.wait(1f);
+        Assert.Equal(stopped, L.elevator.current);
+        Assert.InRange(stopped, 0.2f, 0.8f);
+        Play.drag(L.elevatorLever, new Vector2(0f, 16f));
+        Play.wait(10f);
+        Assert.Equal(1f, L.elevator.current);
+        Play.tap(L.topChestZoom);
+        Play.wait(1f);
+        Assert.Equal("camTopChest", camera());
+
+        solves("LowerChest", () => {
+            use(raiser, L.placeRaiserTop);
+            Play.drag(L.topP, new Vector2(0f, -150f));
+            Play.drag(L.topLever, new Vector2(0f, -100f), 60);
+            Play.wait(4.5f);
+        });
+        Play.wait(3f);
+        solves("GetSymbol1", () => Play.tap(L.item_symbol1));
+
+        Play.drag(L.elevatorLever, new Vector2(0f, -32f));
+        Play.wait(10.5f);
+        Assert.Equal(0f, L.elevator.current);
+        // The hands can't be reached while the elevator is set moving.
+        Play.tap(L.hand1Zoom);
+        Play.wait(1f);
+        Assert.Equal("camTopChest", camera());
+        Play.drag(L.elevatorLever, new Vector2(0f, 16f));
+        Play.wait(1f);
+        Element[] hands = { L.hand1, L.hand2, L.hand3 };
+        Element[] zooms = { L.hand1Zoom, L.hand2Zoom, L.hand3Zoom };
+        float[] pushes = { 0.7f, 0.3f, 1.2f };
+        string[] names = { "First", "Second", "Third" };
+        for (int i = 0; i < 3; i++) {
+            solves("Solve" + names[i] + "Hand", () => {
+                Play.tap(zooms[i]);
+                Play.wait(1f);
+                Play.drag(hands[i], new Vector2(pushes[i] / 0.5f * 32f, 0f));
+                Play.wait(1f);
+            });
+        }
+        Play.wait(2f);
+        solves("GetSymbol5", () => Play.tap(L.item_symbol5));
+        solves("SolveRotations", () => {
+            Play.tap(L.blockPuzzleZoom);
+            Play.wait(1f);
+            foreach (Element spinner in L.upSList) {
+                Play.drag(spinner, new Vector2(-spinner.current / 0.4f * 32f, 0f));
+            }
+            Play.wait(1f);
+        });
+        Play.wait(5f);
+        solves("GetSymbol2", () => Play.tap(L.item_symbol2));
+        // Slot n takes Symbol4, 5, 6, 1, 2, 3.
+        solves("GetChestKey", () => {
+            int[] order = { 3, 4, 5, 0, 1, 2 };
+            for (int i = 0; i < 6; i++) {
+                use(symbol1 + order[i], new[] { L.slot1, L.slot2, L.slot3, L.slot4, L.slot5, L.slot6 }[i]);
+            }
+        });
+        Play.tap(L.item_bp4);
+        solves("GetKey", () => {
+            use(chestKey, L.slot);
+            Play.wait(1.5f);
+            Play.tap(L.item_portalKey);
+        });
+        takeNote(L.note1, 1);
+
+        // p1, the left and the top panels all up open the flap and free the third note.
+        Play.drag(L.p1, new Vector2(0f, 100f));
+        Play.drag(L.leftRaiserP, new Vector2(0f, 100f));
+        Play.drag(L.topP, new Vector2(0f, 100f));
+        Assert.True(LevelBase.wasStamped(L.flap));
+        Play.wait(3.5f);
+        takeNote(L.note3, 4);
+
+        solves("UseKey", () => use(key, L.portalPlacement));
+        Assert.Empty(LevelBase.openQuests);
+        Play.wait(1f);
+        Play.tap(L.portal);
+        Assert.True(CameraControls.levelEndTimestamp > 0f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[11]);
+    }
+}
