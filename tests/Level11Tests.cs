@@ -120,4 +120,18 @@ public class Level11Tests
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[10]);
     }
+
+    /// <summary>Door 3 also opens on one pose of its segments other than all at rest.</summary>
+    [Fact]
+    public void DoorThreeOpensOnItsSecondPose()
+    {
+        Play.start(11);
+        Element[] segments = { L.p3c1, L.p3c2, L.p3c4, L.p3c5 };
+        float[] pose = { 1, 4, 5, 2 };
+        for (int i = 0; i < 4; i++) {
+            turnTo(segments[i], pose[i] / 6f, 6);
+        }
+        Assert.True(LevelBase.wasStamped(L.p3Door));
+        Assert.Equal(new[] { "OpenDoor1", "OpenDoor2", "OpenDoor4" }, LevelBase.openQuests.GetRange(0, 3));
+    }
 }

@@ -144,12 +144,19 @@ public class Level12Tests
         });
         Play.wait(5f);
         solves("GetSymbol2", () => Play.tap(L.item_symbol2));
-        // Slot n takes Symbol4, 5, 6, 1, 2, 3.
+        // Slot n takes Symbol4, 5, 6, 1, 2, 3: with the last two swapped the chest key stays put;
+        // a placed symbol is taken back by a tap.
+        Element[] slots = { L.slot1, L.slot2, L.slot3, L.slot4, L.slot5, L.slot6 };
+        int[] order = { 3, 4, 5, 0, 2, 1 };
+        for (int i = 0; i < 6; i++) {
+            use(symbol1 + order[i], slots[i]);
+        }
+        Assert.False(LevelBase.wasStamped(L.puller));
+        Play.tap(L.item_symbol3);
+        Play.tap(L.item_symbol2);
         solves("GetChestKey", () => {
-            int[] order = { 3, 4, 5, 0, 1, 2 };
-            for (int i = 0; i < 6; i++) {
-                use(symbol1 + order[i], new[] { L.slot1, L.slot2, L.slot3, L.slot4, L.slot5, L.slot6 }[i]);
-            }
+            use(symbol1 + 1, L.slot5);
+            use(symbol1 + 2, L.slot6);
         });
         Play.tap(L.item_bp4);
         solves("GetKey", () => {
