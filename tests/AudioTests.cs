@@ -59,18 +59,23 @@ public class AudioTests
         start();
         new GameObject("updater").AddComponent<AudioUpdater>();
         AudioMixer mixer = Resources.Load("Audio/Master") as AudioMixer;
-        PlayerSave.current.musicEnabled = false;
+        (bool music, bool sound) saved = (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled);
         try
         {
+            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = (false, true);
             EngineHost.Frame();
             mixer.GetFloat("MusicVolume", out float musicVolume);
             mixer.GetFloat("SfxVolume", out float sfxVolume);
-            Assert.Equal(-144f, musicVolume);
-            Assert.Equal(0f, sfxVolume);
+            Assert.Equal((-144f, 0f), (musicVolume, sfxVolume));
+            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = (true, false);
+            EngineHost.Frame();
+            mixer.GetFloat("MusicVolume", out musicVolume);
+            mixer.GetFloat("SfxVolume", out sfxVolume);
+            Assert.Equal((0f, -144f), (musicVolume, sfxVolume));
         }
         finally
         {
-            PlayerSave.current.musicEnabled = true;
+            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = saved;
         }
     }
 

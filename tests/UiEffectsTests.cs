@@ -30,7 +30,8 @@ public class UiEffectsTests
         Image image = uiObject<HelpGlow>().GetComponent<Image>();
 
         Assert.All(alphas(image, 29.9f), a => Assert.Equal(0f, a));
-        float[] pulsing = alphas(image, 58f);
+        Assert.True(alphas(image, 1.1f).Max() > 0.5f);
+        float[] pulsing = alphas(image, 57f);
         Assert.InRange(pulsing.Max(), 0.8f, 0.85f);
         Assert.InRange(pulsing.Skip(20).Min(), 0f, 0.05f);
         alphas(image, 2.2f);
