@@ -13,17 +13,20 @@ public class AudioTests
     }
 
     /// <summary>
-    /// A fresh engine and the game's audio start (PlayerSave.init, AudioLib.load, AudioPlayer.init);
-    /// init keeps a flag across the engine's reset, so it is cleared first.
+    /// A fresh engine and save, and the game's audio start. The AudioPlayer object outlives the
+    /// reset (DontDestroyOnLoad), so what earlier tests left playing on it is stopped.
     /// </summary>
     private static void start(int seed = 1)
     {
-        EngineHost.Reset();
+        SceneBuilder.reset();
         Random.InitState(seed);
-        typeof(AudioPlayer).GetField("initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-        PlayerSave.init();
         AudioLib.load();
         AudioPlayer.init();
+        AudioPlayer.stopSoundtrack();
+        foreach (AudioSource source in GameObject.Find("AudioPlayer").GetComponents<AudioSource>())
+        {
+            source.Stop();
+        }
     }
 
     private static AudioSource[] music()
@@ -58,25 +61,17 @@ public class AudioTests
     {
         start();
         new GameObject("updater").AddComponent<AudioUpdater>();
-        AudioMixer mixer = Resources.Load("Audio/Master") as AudioMixer;
-        (bool music, bool sound) saved = (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled);
-        try
-        {
-            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = (false, true);
-            EngineHost.Frame();
-            mixer.GetFloat("MusicVolume", out float musicVolume);
-            mixer.GetFloat("SfxVolume", out float sfxVolume);
-            Assert.Equal((-144f, 0f), (musicVolume, sfxVolume));
-            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = (true, false);
-            EngineHost.Frame();
-            mixer.GetFloat("MusicVolume", out musicVolume);
-            mixer.GetFloat("SfxVolume", out sfxVolume);
-            Assert.Equal((0f, -144f), (musicVolume, sfxVolume));
-        }
-        finally
-        {
-            (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = saved;
-        }
+        AudioMixer mixer = music()[0].outputAudioMixerGroup.audioMixer;
+        PlayerSave.current.musicEnabled = false;
+        EngineHost.Frame();
+        mixer.GetFloat("MusicVolume", out float musicVolume);
+        mixer.GetFloat("SfxVolume", out float sfxVolume);
+        Assert.Equal((-144f, 0f), (musicVolume, sfxVolume));
+        (PlayerSave.current.musicEnabled, PlayerSave.current.soundEnabled) = (true, false);
+        EngineHost.Frame();
+        mixer.GetFloat("MusicVolume", out musicVolume);
+        mixer.GetFloat("SfxVolume", out sfxVolume);
+        Assert.Equal((0f, -144f), (musicVolume, sfxVolume));
     }
 
     [Fact]
