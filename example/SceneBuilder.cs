@@ -56,7 +56,7 @@ public static class SceneBuilder
 
     public static bool isCamera(string name)
     {
-        return name.StartsWith("cam") || name.EndsWith("Via") || name == "autoCamera";
+        return (name.StartsWith("cam") && !name.EndsWith("Zoom")) || name.EndsWith("Via") || name == "autoCamera";
     }
 
     /// <summary>The level's element names: LevelBaseN's Element fields, then the members of its lists.</summary>
