@@ -12,6 +12,8 @@ public static class LevelTables
     {
         public Dictionary<string, int> lists = new Dictionary<string, int>();
         public Dictionary<string, Tag[]> tags = new Dictionary<string, Tag[]>();
+        /// <summary>A crane camera (its level script sets cameraCrane) and the crane it rides on, so the view turns with it.</summary>
+        public Dictionary<string, string> cranes = new Dictionary<string, string>();
     }
 
     public static Tag forward(string target) { return new Tag { name = "fw", properties = new[] { target } }; }
@@ -21,7 +23,8 @@ public static class LevelTables
         // item_bpList: bp1..bp5 (Items enum); bList: b1..b4; camUpViaList: the via path to camUp.
         [5] = new Table { lists = { ["b"] = 4, ["bpPlacement"] = 12, ["camUpVia"] = 2, ["g"] = 25, ["item_bp"] = 5 } },
         // Every member is also a field: gateFirstRot_1..7, gateSecondRot_1..20, l1..4, p1c1..4, p2c1..4, r1..4.
-        [8] = new Table { lists = { ["gateFirstRot_"] = 7, ["gateSecondRot_"] = 20, ["l"] = 4, ["p1c"] = 4, ["p2c"] = 4, ["r"] = 4 } },
+        [8] = new Table { lists = { ["gateFirstRot_"] = 7, ["gateSecondRot_"] = 20, ["l"] = 4, ["p1c"] = 4, ["p2c"] = 4, ["r"] = 4 },
+            cranes = { ["camLeftBall"] = "smallBallLeft", ["camRightBall"] = "smallBallRight" } },
         // monolith1..21 (13-15 are not named; 14 is monolithstatic14), placedStick2..19 by slot number.
         [9] = new Table { lists = { ["monolith"] = 21, ["placedStick"] = 19 } },
         // g/h/j/b: the 9 slots of a hintMap row (hintMap[row * 9 + i]); blinkShort/Long1..4.
@@ -36,7 +39,8 @@ public static class LevelTables
         [14] = new Table { lists = { ["ball1r"] = 3, ["k1b"] = 4, ["k2b"] = 4, ["k3b"] = 4, ["k4b"] = 4 } },
         // b/r/rs: 9 swinging stones (stamps has 9); c: 5 pie slots (placed); ss: 18 scales pans;
         // item_pie1..5, lock1..4, rotatorHint1..3, blinkShort/Long1..4.
-        [15] = new Table { lists = { ["blinkLong"] = 4, ["blinkShort"] = 4, ["b"] = 9, ["c"] = 5, ["item_pie"] = 5, ["lock"] = 4, ["r"] = 9, ["rotatorHint"] = 3, ["rs"] = 9, ["ss"] = 18 } },
+        [15] = new Table { lists = { ["blinkLong"] = 4, ["blinkShort"] = 4, ["b"] = 9, ["c"] = 5, ["item_pie"] = 5, ["lock"] = 4, ["r"] = 9, ["rotatorHint"] = 3, ["rs"] = 9, ["ss"] = 18 },
+            cranes = { ["camDeviceD"] = "deviceDCrane" } },
         // LevelBase17 has no lists.
         [17] = new Table(),
         // The auto-camera view: autoCamera and the notes only.

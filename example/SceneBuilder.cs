@@ -128,6 +128,9 @@ public static class SceneBuilder
             instances.Add(instance);
         }
         container.levelData = new LevelData { instances = instances.ToArray() };
+        foreach (KeyValuePair<string, string> crane in table.cranes) {
+            level.transform.Find(crane.Key).SetParent(level.transform.Find(crane.Value), true);
+        }
 
         // Objects that level scripts find by name.
         new GameObject("PParticlesSand").AddComponent<ParticleSystem>();
