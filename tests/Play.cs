@@ -46,4 +46,13 @@ public static class Play
     }
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>The view on top of the camera stack.</summary>
+    public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
+
+    /// <summary>The back button's action (the stand-in's Button has no click), then frames until the move ends.</summary>
+    public static void back() { SceneBuilder.canvas.GetComponent<InGameUI>().back(); wait(2f); }
+
+    /// <summary>A drag from the empty strip below the grid (above it when dragging down), where no element is.</summary>
+    public static void dragEmpty(Vector2 delta) { dragAt(new Vector2(SceneBuilder.ScreenWidth / 2f, delta.y < 0f ? 1135f : 140f), delta); }
 }
