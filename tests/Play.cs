@@ -16,6 +16,16 @@ public static class Play
         wait(2f);
     }
 
+    /// <summary>Starts the level again from a fresh engine on the same save, as a later visit does.</summary>
+    public static void restart(int levelId)
+    {
+        PlayerSave save = PlayerSave.current;
+        SceneBuilder.reset();
+        PlayerSave.current = save;
+        SceneBuilder.load(levelId);
+        wait(2f);
+    }
+
     public static void tap(string name) { tapAt(SceneBuilder.screenPoint(name)); }
 
     public static void tap(Element element) { tapAt(SceneBuilder.screenPoint(element)); }
