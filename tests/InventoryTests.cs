@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -52,8 +53,10 @@ public class InventoryTests
     public void TheEnumFormShowsTheLevelsInventoryModel()
     {
         Play.start(10);
+        Vector3 scenePose = LevelBase10.item_plank.gameObject.transform.position;
         Play.tap(LevelBase10.item_plank);
         Item item = CameraControls.inventory[0];
+        Assert.True(Vector3.Distance(scenePose, item.gameObject.transform.position) < 0.5f, "the copy starts at the scene item");
         Assert.Equal(2, item.itemId);
         Assert.StartsWith("item_plankInventory", item.gameObject.name);
         Assert.False(LevelBase10.item_plank.visible);
@@ -69,9 +72,15 @@ public class InventoryTests
         Play.tapAt(slot(0));
         Assert.Equal(0, CameraControls.selectedItemIndex);
         Assert.True(playing(AudioLib.itemSelect));
+        Play.wait(0.2f);
+        Image image = InGameUI.slots[0].GetComponent<Image>();
+        Assert.Equal(1f, image.color.a);
+        Assert.NotEqual(Quaternion.identity, image.transform.localRotation);
         Play.tapAt(slot(0));
         Assert.Equal(-1, CameraControls.selectedItemIndex);
         Assert.True(playing(AudioLib.itemDeselect));
+        Play.wait(0.2f);
+        Assert.Equal(0.4f, image.color.a, 3);
 
         // The sticks don't fit the key's place; the key does.
         Play.tapAt(slot(1));
