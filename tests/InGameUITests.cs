@@ -184,11 +184,12 @@ public class InGameUITests : IDisposable
         }
 
         try {
-            PlayerSave.current.coins = 1;
+            PlayerSave.current.coins = 3;
+            PlayerSave.flush();
             ui.help();
             ui.hintsWatchHint();
-            Assert.Equal(0, PlayerSave.current.coins);
-            Assert.Equal(0, saved().coins);
+            Assert.Equal(2, PlayerSave.current.coins);
+            Assert.Equal(2, saved().coins);
             Assert.False(ui.hintsScreen.activeSelf);
             Assert.False(ui.gameplayScreen.activeSelf);
             Assert.True(ui.walkthroughScreen.activeSelf);
@@ -220,7 +221,7 @@ public class InGameUITests : IDisposable
             Assert.True(ui.hintsRewatchScreen.activeSelf);
             ui.hintsReplay();
             Assert.True(WalkthroughSystem.isPlaying());
-            Assert.Equal(0, PlayerSave.current.coins);
+            Assert.Equal(2, PlayerSave.current.coins);
             ui.walkthroughClose();
         }
         finally {
