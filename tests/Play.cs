@@ -16,6 +16,16 @@ public static class Play
         wait(2f);
     }
 
+    /// <summary>Starts the level again from a fresh engine on the same save, as a later visit does.</summary>
+    public static void restart(int levelId)
+    {
+        PlayerSave save = PlayerSave.current;
+        SceneBuilder.reset();
+        PlayerSave.current = save;
+        SceneBuilder.load(levelId);
+        wait(2f);
+    }
+
     public static void tap(string name) { tapAt(SceneBuilder.screenPoint(name)); }
 
     public static void tap(Element element) { tapAt(SceneBuilder.screenPoint(element)); }
@@ -46,4 +56,13 @@ public static class Play
     }
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>The view on top of the camera stack.</summary>
+    public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
+
+    /// <summary>The back button's action (the stand-in's Button has no click), then frames until the move ends.</summary>
+    public static void back() { SceneBuilder.canvas.GetComponent<InGameUI>().back(); wait(2f); }
+
+    /// <summary>A drag from the empty strip below the grid (above it when dragging down), where no element is.</summary>
+    public static void dragEmpty(Vector2 delta) { dragAt(new Vector2(SceneBuilder.ScreenWidth / 2f, delta.y < 0f ? 1135f : 140f), delta); }
 }
