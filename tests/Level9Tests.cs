@@ -1,0 +1,104 @@
+using System;
+using UnityEngine;
+using Xunit;
+using L = LevelBase9;
+
+/// <summary>
+/// Level 9 played to its portal: the box rings, the screw door, the three locks, the monolith
+/// buttons, the sticks up the floors, the key on the top floor, the four rings and the chest.
+/// </summary>
+public class Level9Tests
+{
+    static void taps(Element e, int count, float seconds)
+    {
+        for (int i = 0; i < count; i++) { Play.tap(e); Play.wait(seconds); }
+    }
+
+    /// <summary>The quest is the next hint; the moves solve it.</summary>
+    static void solve(string quest, Action moves)
+    {
+        Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    static void useSlot0() { Play.tapAt(InGameUI.slots[0].transform.position); }
+
+    [Fact]
+    public void LevelNinePlaysToItsPortal()
+    {
+        Play.start(9);
+        solve("OpenBoxDoor", () => {
+            Play.tap(L.boxPuzzleZoom);
+            Play.wait(1f);
+            Element[] rings = { L.rotationPuzzleOne, L.rotationPuzzleTwo, L.rotationPuzzleThree, L.rotationPuzzleFour, L.rotationPuzzleFive };
+            // The sixth ring is right at 0 already.
+            int[] turns = { 1, 2, 3, 2, 3 };
+            for (int i = 0; i < rings.Length; i++) taps(rings[i], turns[i], 0.7f);
+        });
+        Assert.True(LevelBase.wasStamped(L.boxPuzzleDoor));
+
+        solve("GetScrew", () => { Play.tap(L.boxPuzzleZoomInside); Play.wait(1f); Play.tap(L.item_doorKey); Play.wait(1f); });
+        // Without the screw in hand the key place is refused: the door stays shut.
+        Play.tap(L.keyPlacement1);
+        Play.wait(1f);
+        Assert.False(LevelBase.wasStamped(L.doorWithKey));
+        Assert.Contains("UseScrew", LevelBase.openQuests);
+        solve("UseScrew", () => { useSlot0(); Play.tap(L.keyPlacement1); Play.wait(1f); });
+        Assert.True(L.key.visible);
+
+        solve("OpenLeverDoor", () => {
+            Play.tap(L.doorWithKeyZoom); Play.wait(1f);
+            Play.tap(L.innerZoom); Play.wait(1f);
+            Play.tap(L.secondDoorRotationHintZoom); Play.wait(1f);
+            taps(L.lockSecondDoorTwo, 3, 0.5f);
+            taps(L.lockSecondDoorOne, 5, 0.5f);
+            taps(L.lockSecondDoorThree, 5, 0.5f);
+        });
+        Play.wait(4f);
+
+        // Each button turns its monolith a quarter; the slot takes a stick at its target turn.
+        solve("SolveButton2", () => taps(L.button6, 2, 1.2f));
+        solve("SolveButton3", () => taps(L.button7, 3, 1.2f));
+        solve("SolveButton4", () => taps(L.button11, 2, 1.2f));
+        solve("SolveButton6", () => taps(L.button18, 3, 1.2f));
+        solve("SolveButton7", () => taps(L.button19, 1, 1.2f));
+
+        solve("GetSticks", () => { Play.tap(L.item_Sticks); Play.wait(1f); });
+        solve("UseSticks", () => {
+            Play.tap(L.leftMonolithZoom); Play.wait(1f);
+            useSlot0();
+            Element[] slots = { L.monolith6, L.monolith7, L.monolith11, L.monolithstatic14, L.monolith18, L.monolith19 };
+            Element[] sticks = { L.placedStick6, L.placedStick7, L.placedStick11, L.placedStick14, L.placedStick18, L.placedStick19 };
+            Element[] floors = { L.camFloor3, L.camFloor4, L.camFloor5, L.camFloor6, L.camFloor7, L.camMonolithTop };
+            for (int i = 0; i < slots.Length; i++) {
+                Play.tap(slots[i]);
+                Play.wait(2f);
+                Assert.True(sticks[i].visible);
+                Assert.Same(floors[i], CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+            }
+        });
+        Assert.Null(CameraControls.inventory[0]);
+
+        solve("GetKey", () => { Play.tap(L.item_chestKeyPickup); Play.wait(1f); });
+        solve("SolveRings", () => {
+            Play.tap(L.firstRotationPuzzleZoom); Play.wait(1f);
+            Element[] rings = { L.firstPuzzleSmallRotation, L.firstPuzzleBigRotation, L.secondPuzzleSmallRotation, L.secondPuzzleBigRotation };
+            foreach (Element ring in rings) taps(ring, (int)Math.Round((1f - ring.current) * 8f), 0.4f);
+            Play.wait(4f);
+        });
+        Assert.True(L.chestZoom.usable);
+
+        solve("UseKey", () => {
+            Play.tap(L.stepsZoom); Play.wait(1f);
+            Play.tap(L.chestZoom); Play.wait(1f);
+            useSlot0();
+            Play.tap(L.placeKey); Play.wait(1f);
+        });
+        Assert.Empty(LevelBase.openQuests);
+        Assert.True(L.portal.usable);
+        Play.tap(L.portal);
+        Play.wait(0.5f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[8]);
+    }
+}
