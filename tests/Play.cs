@@ -45,5 +45,16 @@ public static class Play
         EngineHost.Frame();
     }
 
+    /// <summary>Presses on the element and holds the finger still for the given time before lifting it.</summary>
+    public static void hold(Element element, float seconds)
+    {
+        EngineHost.SetMouse(SceneBuilder.screenPoint(element));
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        wait(seconds);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
     public static void wait(float seconds) { EngineHost.Run(seconds); }
 }
