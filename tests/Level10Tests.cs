@@ -1,0 +1,84 @@
+using System;
+using UnityEngine;
+using Xunit;
+using L = LevelBase10;
+
+/// <summary>
+/// Level 10 played to its portal: the signal buttons read short and long presses by how long they
+/// are held, the conductor and the receiver drop the pole, pole and plank make the bridge to the key.
+/// </summary>
+public class Level10Tests
+{
+    /// <summary>Presses the button once per letter: S held 0.2 s (short), L held 1 s (long).</summary>
+    static void signal(Element button, string code)
+    {
+        foreach (char c in code) { Play.hold(button, c == 'S' ? 0.2f : 1f); Play.wait(0.3f); }
+    }
+
+    static void solve(string quest, Action moves)
+    {
+        Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    static void go(Element zoom, Element camera)
+    {
+        Play.tap(zoom);
+        Play.wait(1f);
+        Assert.Same(camera, CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+    }
+
+    static void use(int slot, Element place) { Play.tapAt(InGameUI.slots[slot].transform.position); Play.tap(place); Play.wait(0.5f); }
+
+    [Fact]
+    public void LevelTenPlaysToItsPortal()
+    {
+        Play.start(10);
+        go(L.step1, L.camStep1);
+        go(L.step2, L.camStep2);
+        go(L.sim1, L.camSimon1);
+        solve("OpenRightDoor1", () => signal(L.button, "SLSS"));
+        Play.wait(1.5f);
+        go(L.stepRight1, L.camRight1);
+        go(L.sim3, L.camSimon3);
+        solve("OpenRightDoor2", () => signal(L.button3, "SSLS"));
+        Play.wait(1.5f);
+        go(L.stepRight2, L.camRight2);
+        solve("GetPlank", () => Play.tap(L.item_plank));
+        solve("GetScrew", () => Play.tap(L.item_conductor));
+        solve("UseScrew", () => use(1, L.placeConductor));
+        Play.wait(2f);
+        go(L.stepRight3, L.camRight3);
+        go(L.sim2, L.camSimon2);
+        solve("OpenPoleAndPlankDoor", () => signal(L.button2, "SLLS"));
+        Play.wait(1.5f);
+        go(L.stepRight4, L.camRamp);
+        solve("GetPole", () => {
+            // The receiver raised, the beam bounces off the closed gate and the clamps let the pole fall.
+            Play.drag(L.receiver, new Vector2(0f, 200f));
+            Play.wait(4f);
+            Play.tap(L.item_pole);
+        });
+        // The plank needs the pole in place first.
+        use(0, L.placePole);
+        Assert.False(L.plankPlaced.visible);
+        Assert.Contains("UsePlank", LevelBase.openQuests);
+        solve("UsePole", () => use(1, L.placePole));
+        solve("UsePlank", () => use(0, L.placePole));
+        Play.tap(L.plankPlaced);
+        Play.wait(1.5f);
+        go(L.sim2, L.camSimon2);
+        solve("OpenKeyDoor", () => signal(L.button2, "LSSSL"));
+        Play.wait(1.5f);
+        go(L.stepRight5, L.camBack2);
+        solve("GetKey", () => Play.tap(L.item_chestKeyFloor));
+        solve("UseKey", () => use(0, L.placeKey));
+        Assert.Empty(LevelBase.openQuests);
+        Play.wait(1f);
+        Assert.True(L.button4.visible);
+        Play.tap(L.portal);
+        Play.wait(0.5f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[9]);
+    }
+}
