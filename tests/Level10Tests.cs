@@ -76,7 +76,10 @@ public class Level10Tests
         solve("UseKey", () => use(0, L.placeKey));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
-        Assert.True(L.button4.visible);
+        // The fourth button comes up with the key in place; its signal opens the flap over note3.
+        signal(L.button4, "LLSSSLL");
+        Play.wait(3.5f);
+        Assert.True(L.note3.usable);
         Play.tap(L.portal);
         Play.wait(0.5f);
         Assert.Equal(1, PlayerSave.current.levelFinished[9]);

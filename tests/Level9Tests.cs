@@ -84,6 +84,11 @@ public class Level9Tests
         solve("SolveRings", () => {
             Play.tap(L.firstRotationPuzzleZoom); Play.wait(1f);
             Element[] rings = { L.firstPuzzleSmallRotation, L.firstPuzzleBigRotation, L.secondPuzzleSmallRotation, L.secondPuzzleBigRotation };
+            // First the flap's turns (1/8, 3/8, 3/4, 1/4), which frees note3, then all four to 0.
+            float[] flap = { 0.125f, 0.375f, 0.75f, 0.25f };
+            for (int i = 0; i < 4; i++) taps(rings[i], (int)Math.Round(Mathf.Repeat(flap[i] - rings[i].current, 1f) * 8f), 0.4f);
+            Play.wait(3.5f);
+            Assert.True(L.note3.usable);
             foreach (Element ring in rings) taps(ring, (int)Math.Round((1f - ring.current) * 8f), 0.4f);
             Play.wait(4f);
         });
