@@ -15,6 +15,14 @@ public class Level10Tests
         foreach (char c in code) { Play.hold(button, c == 'S' ? 0.2f : 1f); Play.wait(0.3f); }
     }
 
+    /// <summary>The note is collected (its bit in the level's mask) and the game plays on.</summary>
+    static void note(Element note, int bit)
+    {
+        Play.takeNote(note);
+        Assert.Equal(bit, PlayerSave.current.notesCollected[9] & bit);
+        Assert.False(InGameUI.note.gameObject.activeSelf);
+    }
+
     static void solve(string quest, Action moves)
     {
         Assert.Equal(quest, LevelBase.openQuests[0]);
@@ -35,6 +43,8 @@ public class Level10Tests
     public void LevelTenPlaysToItsPortal()
     {
         Play.start(10);
+        note(L.note1, 1);
+        note(L.note2, 2);
         go(L.step1, L.camStep1);
         go(L.step2, L.camStep2);
         go(L.sim1, L.camSimon1);
@@ -79,7 +89,7 @@ public class Level10Tests
         // The fourth button comes up with the key in place; its signal opens the flap over note3.
         signal(L.button4, "LLSSSLL");
         Play.wait(3.5f);
-        Assert.True(L.note3.usable);
+        note(L.note3, 4);
         Play.tap(L.portal);
         Play.wait(0.5f);
         Assert.Equal(1, PlayerSave.current.levelFinished[9]);

@@ -15,6 +15,14 @@ public class Level9Tests
     }
 
     /// <summary>The quest is the next hint; the moves solve it.</summary>
+    /// <summary>The note is collected (its bit in the level's mask) and the game plays on.</summary>
+    static void note(Element note, int bit)
+    {
+        Play.takeNote(note);
+        Assert.Equal(bit, PlayerSave.current.notesCollected[8] & bit);
+        Assert.False(InGameUI.note.gameObject.activeSelf);
+    }
+
     static void solve(string quest, Action moves)
     {
         Assert.Equal(quest, LevelBase.openQuests[0]);
@@ -28,6 +36,8 @@ public class Level9Tests
     public void LevelNinePlaysToItsPortal()
     {
         Play.start(9);
+        note(L.note1, 1);
+        note(L.note2, 2);
         solve("OpenBoxDoor", () => {
             Play.tap(L.boxPuzzleZoom);
             Play.wait(1f);
@@ -88,7 +98,7 @@ public class Level9Tests
             float[] flap = { 0.125f, 0.375f, 0.75f, 0.25f };
             for (int i = 0; i < 4; i++) taps(rings[i], (int)Math.Round(Mathf.Repeat(flap[i] - rings[i].current, 1f) * 8f), 0.4f);
             Play.wait(3.5f);
-            Assert.True(L.note3.usable);
+            note(L.note3, 4);
             foreach (Element ring in rings) taps(ring, (int)Math.Round((1f - ring.current) * 8f), 0.4f);
             Play.wait(4f);
         });

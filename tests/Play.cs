@@ -57,4 +57,13 @@ public static class Play
     }
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>Taps a note, waits for it to open and closes it with the note button's action (the stand-in's Button has no click).</summary>
+    public static void takeNote(Element note)
+    {
+        tap(note);
+        wait(1.5f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        wait(1f);
+    }
 }
