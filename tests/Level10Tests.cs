@@ -94,4 +94,24 @@ public class Level10Tests
         Play.wait(0.5f);
         Assert.Equal(1, PlayerSave.current.levelFinished[9]);
     }
+
+    /// <summary>
+    /// A press under 0.55 s reads short and one from 0.55 s long; the lock reads the last four
+    /// presses, so a wrong one first does no harm, and a wrong last one keeps the door shut.
+    /// </summary>
+    [Fact]
+    public void SignalsReadThePressLength()
+    {
+        Play.start(10);
+        go(L.sim1, L.camSimon1);
+        Play.hold(L.button, 0.5f);
+        Play.wait(0.2f);
+        Assert.True(LevelBase.wasStamped(L.blinkShort1) && !LevelBase.wasStamped(L.blinkLong1));
+        foreach (float held in new[] { 0.6f, 0.6f, 0.5f, 0.5f, 0.6f }) { Play.hold(L.button, held); Play.wait(0.3f); }
+        Assert.False(LevelBase.wasStamped(L.doorRight1));
+        Assert.Contains("OpenRightDoor1", LevelBase.openQuests);
+        foreach (float held in new[] { 0.5f, 0.6f, 0.5f, 0.5f }) { Play.hold(L.button, held); Play.wait(0.3f); }
+        Assert.True(LevelBase.wasStamped(L.doorRight1));
+        Assert.DoesNotContain("OpenRightDoor1", LevelBase.openQuests);
+    }
 }

@@ -116,4 +116,25 @@ public class Level9Tests
         Play.wait(0.5f);
         Assert.Equal(1, PlayerSave.current.levelFinished[8]);
     }
+
+    /// <summary>A stick goes only into a slot turned right, and a monolith holding one no longer turns.</summary>
+    [Fact]
+    public void SticksAndButtonsGuardEachOther()
+    {
+        Play.start(9);
+        Play.tap(L.item_Sticks);
+        Play.wait(1f);
+        useSlot0();
+        Play.tap(L.monolith6);
+        Play.wait(1f);
+        Assert.False(L.placedStick6.visible);
+        taps(L.button6, 2, 1.2f);
+        Play.tap(L.monolith6);
+        Play.wait(1f);
+        Assert.True(L.placedStick6.visible);
+        Assert.Same(L.camFloor3, CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+        taps(L.button6, 1, 1.2f);
+        Assert.Equal(0.5f, L.monolith6.current);
+        Assert.NotNull(CameraControls.inventory[0]);
+    }
 }
