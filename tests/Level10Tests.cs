@@ -68,6 +68,7 @@ public class Level10Tests
             // The receiver raised, the beam bounces off the closed gate and the clamps let the pole fall.
             Play.drag(L.receiver, new Vector2(0f, 200f));
             Play.wait(4f);
+            Assert.True(L.rayBounce.visible);
             Play.tap(L.item_pole);
         });
         // The plank needs the pole in place first.
