@@ -56,7 +56,7 @@ public static class SceneBuilder
 
     public static bool isCamera(string name)
     {
-        return name.StartsWith("cam") || name.EndsWith("Via") || name == "autoCamera";
+        return (name.StartsWith("cam") && !name.EndsWith("Zoom")) || name.EndsWith("Via") || name == "autoCamera";
     }
 
     /// <summary>The level's element names: LevelBaseN's Element fields, then the members of its lists.</summary>
@@ -128,6 +128,9 @@ public static class SceneBuilder
             instances.Add(instance);
         }
         container.levelData = new LevelData { instances = instances.ToArray() };
+        foreach (KeyValuePair<string, string> crane in table.cranes) {
+            level.transform.Find(crane.Key).SetParent(level.transform.Find(crane.Value), true);
+        }
 
         // Objects that level scripts find by name.
         new GameObject("PParticlesSand").AddComponent<ParticleSystem>();
