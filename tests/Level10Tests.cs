@@ -34,7 +34,7 @@ public class Level10Tests
     {
         Play.tap(zoom);
         Play.wait(1f);
-        Assert.Same(camera, CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+        Assert.Same(camera, Play.view.reference);
     }
 
     static void use(int slot, Element place) { Play.tapAt(InGameUI.slots[slot].transform.position); Play.tap(place); Play.wait(0.5f); }

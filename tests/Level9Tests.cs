@@ -85,7 +85,7 @@ public class Level9Tests
                 Play.tap(slots[i]);
                 Play.wait(2f);
                 Assert.True(sticks[i].visible);
-                Assert.Same(floors[i], CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+                Assert.Same(floors[i], Play.view.reference);
             }
         });
         Assert.Null(CameraControls.inventory[0]);
@@ -132,7 +132,7 @@ public class Level9Tests
         Play.tap(L.monolith6);
         Play.wait(1f);
         Assert.True(L.placedStick6.visible);
-        Assert.Same(L.camFloor3, CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference);
+        Assert.Same(L.camFloor3, Play.view.reference);
         taps(L.button6, 1, 1.2f);
         Assert.Equal(0.5f, L.monolith6.current);
         Assert.NotNull(CameraControls.inventory[0]);
