@@ -55,7 +55,27 @@ public static class Play
         EngineHost.Frame();
     }
 
+    /// <summary>Presses on the element and holds the finger still for the given time before lifting it.</summary>
+    public static void hold(Element element, float seconds)
+    {
+        EngineHost.SetMouse(SceneBuilder.screenPoint(element));
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        wait(seconds);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>Taps a note, waits for it to open and closes it with the note button's action (the stand-in's Button has no click).</summary>
+    public static void takeNote(Element note)
+    {
+        tap(note);
+        wait(1.5f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        wait(1f);
+    }
 
     /// <summary>The view on top of the camera stack.</summary>
     public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
