@@ -16,6 +16,16 @@ public static class Play
         wait(2f);
     }
 
+    /// <summary>Starts the level again from a fresh engine on the same save, as a later visit does.</summary>
+    public static void restart(int levelId)
+    {
+        PlayerSave save = PlayerSave.current;
+        SceneBuilder.reset();
+        PlayerSave.current = save;
+        SceneBuilder.load(levelId);
+        wait(2f);
+    }
+
     public static void tap(string name) { tapAt(SceneBuilder.screenPoint(name)); }
 
     public static void tap(Element element) { tapAt(SceneBuilder.screenPoint(element)); }
@@ -45,5 +55,34 @@ public static class Play
         EngineHost.Frame();
     }
 
+    /// <summary>Presses on the element and holds the finger still for the given time before lifting it.</summary>
+    public static void hold(Element element, float seconds)
+    {
+        EngineHost.SetMouse(SceneBuilder.screenPoint(element));
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        wait(seconds);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>Taps a note, waits for it to open and closes it with the note button's action (the stand-in's Button has no click).</summary>
+    public static void takeNote(Element note)
+    {
+        tap(note);
+        wait(1.5f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        wait(1f);
+    }
+
+    /// <summary>The view on top of the camera stack.</summary>
+    public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
+
+    /// <summary>The back button's action (the stand-in's Button has no click), then frames until the move ends.</summary>
+    public static void back() { SceneBuilder.canvas.GetComponent<InGameUI>().back(); wait(2f); }
+
+    /// <summary>A drag from the empty strip below the grid (above it when dragging down), where no element is.</summary>
+    public static void dragEmpty(Vector2 delta) { dragAt(new Vector2(SceneBuilder.ScreenWidth / 2f, delta.y < 0f ? 1135f : 140f), delta); }
 }
