@@ -29,13 +29,10 @@ public class Level11Tests
         Assert.Equal(goal, element.current, 3);
     }
 
-    /// <summary>Taps a note and closes it as its button does; its bit is then set in the save.</summary>
+    /// <summary>Takes a note; its bit is then set in the save.</summary>
     static void takeNote(Element note, int bit)
     {
-        Play.tap(note);
-        Play.wait(1.2f);
-        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
-        Play.wait(1f);
+        Play.takeNote(note);
         Assert.NotEqual(0, PlayerSave.current.notesCollected[10] & bit);
     }
 

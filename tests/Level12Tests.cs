@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 using L = LevelBase12;
@@ -30,14 +29,9 @@ public class Level12Tests
 
     static void takeNote(Element note, int bit)
     {
-        Play.tap(note);
-        Play.wait(1.2f);
-        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
-        Play.wait(1f);
+        Play.takeNote(note);
         Assert.NotEqual(0, PlayerSave.current.notesCollected[11] & bit);
     }
-
-    static string camera() { return CameraControls.cameraStack.Last().reference.name; }
 
     [Fact]
     public void PlaysToThePortal()
@@ -60,7 +54,7 @@ public class Level12Tests
         });
         Play.tap(L.insideZoom);
         Play.wait(1f);
-        Assert.Equal("camGroundPuzzle", camera());
+        Assert.Equal("camGroundPuzzle", Play.view.reference.name);
         solves("OpenDoor", () => use(ring, L.screw));
         solves("GetRaiser", () => Play.tap(L.item_raiserPickup));
         solves("OpenElevatorCover", () => {
@@ -89,7 +83,7 @@ public class Level12Tests
         Play.wait(3f);
         Play.tap(L.topChestZoom);
         Play.wait(1f);
-        Assert.Equal("camInside", camera());
+        Assert.Equal("camInside", Play.view.reference.name);
         Play.drag(L.elevatorLever, new Vector2(0f, -16f));
         float stopped = L.elevator.current;
         Play.wait(1f);
@@ -100,7 +94,7 @@ public class Level12Tests
         Assert.Equal(1f, L.elevator.current);
         Play.tap(L.topChestZoom);
         Play.wait(1f);
-        Assert.Equal("camTopChest", camera());
+        Assert.Equal("camTopChest", Play.view.reference.name);
 
         solves("LowerChest", () => {
             use(raiser, L.placeRaiserTop);
@@ -117,7 +111,7 @@ public class Level12Tests
         // The hands can't be reached while the elevator is set moving.
         Play.tap(L.hand1Zoom);
         Play.wait(1f);
-        Assert.Equal("camTopChest", camera());
+        Assert.Equal("camTopChest", Play.view.reference.name);
         Play.drag(L.elevatorLever, new Vector2(0f, 16f));
         Play.wait(1f);
         Element[] hands = { L.hand1, L.hand2, L.hand3 };
