@@ -46,4 +46,33 @@ public static class Play
     }
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
+
+    /// <summary>Taps the inventory slot (selects or deselects its item).</summary>
+    public static void tapSlot(int slot) { tapAt(InGameUI.slots[slot].GetComponent<RectTransform>().position); }
+
+    /// <summary>Uses the item in the slot on the element: selects it unless it is selected, then taps the element.</summary>
+    public static void use(int slot, Element target)
+    {
+        if (CameraControls.selectedItemIndex != slot) {
+            tapSlot(slot);
+        }
+        tap(target);
+    }
+
+    /// <summary>Closes the open note as its button does (the stand-in's Button has no click), and waits for it to go.</summary>
+    public static void closeNote()
+    {
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        wait(1.5f);
+    }
+
+    /// <summary>
+    /// Checks that the quest is the next one open, plays the moves and checks that they solved it.
+    /// </summary>
+    public static void solve(string quest, System.Action moves)
+    {
+        Xunit.Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Xunit.Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
 }
