@@ -101,7 +101,7 @@ public class Level14Tests
         });
         Play.solve("UseKey", () => {
             go(L.chest);
-            Assert.Equal(L.camChest, CameraControls.cameraStack.Last().reference);
+            Assert.Equal("camChest", CameraControls.cameraStack.Last().reference.name);
             Play.use(1, L.portalPlacement);
         });
         Assert.Empty(LevelBase.openQuests);
