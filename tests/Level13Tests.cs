@@ -38,9 +38,8 @@ public class Level13Tests
 
     static void takeNote(Element note, int bit)
     {
-        Play.tap(note);
+        Play.takeNote(note);
         Assert.Equal(bit, PlayerSave.current.notesCollected[12] & bit);
-        Play.closeNote();
     }
 
     [Fact]
@@ -61,7 +60,7 @@ public class Level13Tests
         taps(L.frontInZoom);
         // The bridge is up until the second knight board is solved.
         taps(L.overTheBridgeZoom);
-        Assert.Equal("camMiddleUp", CameraControls.cameraStack.Last().reference.name);
+        Assert.Equal("camMiddleUp", Play.view.reference.name);
 
         Play.solve("SolveKnight1", () => {
             taps(L.k1Zoom);
@@ -80,7 +79,7 @@ public class Level13Tests
         });
         taps(L.chestForwardZoom, L.buttonLift);
         Play.wait(5f);
-        Assert.Equal("camTrapdorDown", CameraControls.cameraStack.Last().reference.name);
+        Assert.Equal("camTrapdorDown", Play.view.reference.name);
         taps(L.downMiddleZoom, L.rotPuzzleZoom);
 
         // The levers' secret order opens the flap over note 3.
@@ -115,7 +114,7 @@ public class Level13Tests
         Play.solve("SolveKnight3", () => knight(glows(3), 7, 14, 17, 8));
         Play.solve("UseKey", () => {
             taps(L.secretDoorZoom);
-            Assert.Equal("camEnd", CameraControls.cameraStack.Last().reference.name);
+            Assert.Equal("camEnd", Play.view.reference.name);
             Play.use(1, L.placeKey);
         });
         Assert.Empty(LevelBase.openQuests);

@@ -29,9 +29,8 @@ public class Level14Tests
     /// <summary>Takes the note (its bit in the level's collected mask is set) and closes it.</summary>
     static void takeNote(Element note, int bit)
     {
-        Play.tap(note);
+        Play.takeNote(note);
         Assert.Equal(bit, PlayerSave.current.notesCollected[13] & bit);
-        Play.closeNote();
     }
 
     static void go(Element place)
@@ -101,10 +100,14 @@ public class Level14Tests
         });
         Play.solve("UseKey", () => {
             go(L.chest);
-            Assert.Equal("camChest", CameraControls.cameraStack.Last().reference.name);
+            Assert.Equal("camChest", Play.view.reference.name);
             Play.use(1, L.portalPlacement);
         });
         Assert.Empty(LevelBase.openQuests);
+        // The machines, never stamped, still loop a minute in (a clamped one would rest at 1).
+        float machine = L.machine1s1.current;
+        Play.wait(0.5f);
+        Assert.NotEqual(machine, L.machine1s1.current);
         Play.tap(L.portal);
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[13]);

@@ -55,6 +55,17 @@ public static class Play
         EngineHost.Frame();
     }
 
+    /// <summary>Presses on the element and holds the finger still for the given time before lifting it.</summary>
+    public static void hold(Element element, float seconds)
+    {
+        EngineHost.SetMouse(SceneBuilder.screenPoint(element));
+        EngineHost.SetMouseButton(0, true);
+        EngineHost.Frame();
+        wait(seconds);
+        EngineHost.SetMouseButton(0, false);
+        EngineHost.Frame();
+    }
+
     public static void wait(float seconds) { EngineHost.Run(seconds); }
 
     /// <summary>Taps the inventory slot (selects or deselects its item).</summary>
@@ -69,13 +80,6 @@ public static class Play
         tap(target);
     }
 
-    /// <summary>Closes the open note as its button does (the stand-in's Button has no click), and waits for it to go.</summary>
-    public static void closeNote()
-    {
-        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
-        wait(1.5f);
-    }
-
     /// <summary>
     /// Checks that the quest is the next one open, plays the moves and checks that they solved it.
     /// </summary>
@@ -84,6 +88,15 @@ public static class Play
         Xunit.Assert.Equal(quest, LevelBase.openQuests[0]);
         moves();
         Xunit.Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    /// <summary>Taps a note, waits for it to open and closes it with the note button's action (the stand-in's Button has no click).</summary>
+    public static void takeNote(Element note)
+    {
+        tap(note);
+        wait(1.5f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        wait(1f);
     }
 
     /// <summary>The view on top of the camera stack.</summary>
