@@ -122,4 +122,16 @@ public class Level13Tests
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[12]);
     }
+
+    [Fact]
+    public void AnOutOfTurnLeverRestartsTheSecretOrder()
+    {
+        Play.start(13);
+        // l2Down again out of turn counts as no step, not as the first one.
+        taps(L.l2Down, L.l2Up, L.l2Down, L.l2Up, L.l3Down, L.l3Up, L.l1Up, L.l1Down);
+        Assert.False(LevelBase.wasStamped(L.flap));
+        Assert.False(L.note3.usable);
+        taps(L.l2Down, L.l2Up, L.l3Down, L.l3Up, L.l1Up, L.l1Down);
+        Assert.True(LevelBase.wasStamped(L.flap));
+    }
 }

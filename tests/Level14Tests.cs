@@ -112,4 +112,22 @@ public class Level14Tests
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[13]);
     }
+
+    [Fact]
+    public void TheSubmitButtonRefusesRingsOffTheirStart()
+    {
+        Random.InitState(14);
+        Play.start(14);
+        turnTo(L.ball1r1, 0);
+        turnTo(L.ball1r2, 0);
+        Play.tap(L.submitBtn);
+        Play.wait(1f);
+        Assert.False(LevelBase.wasStamped(L.ball));
+        Assert.Contains("SolveRotations", LevelBase.openQuests);
+        // Pressed again from the end of its travel it goes back, and the rings still count.
+        turnTo(L.ball1r3, 0);
+        Play.tap(L.submitBtn);
+        Play.wait(1f);
+        Assert.True(LevelBase.wasStamped(L.ball));
+    }
 }
