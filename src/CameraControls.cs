@@ -1790,7 +1790,7 @@ public class CameraControls : MonoBehaviour {
                     }
                     
                     if (escapeCamera.reference.cameraType == CameraType.LookX50 || escapeCamera.reference.cameraType == CameraType.LookX100 || escapeCamera.reference.cameraType == CameraType.LookX200 || escapeCamera.reference.cameraType == CameraType.LookX180) {
-                        // The clamp is 25 for LookX50, 50 for LookX100 and 100 for LookX200. The
+                        // The clamp is 25 for LookX50, 50 for LookX100, 90 for LookX180 and 100 for LookX200. The
                         // drag is scaled by 20 and added to the committed offset, which is only
                         // updated on DragEnd.
                         float maxAmount = escapeCamera.reference.cameraType == CameraType.LookX100 ? 50f : escapeCamera.reference.cameraType == CameraType.LookX180 ? 90f : 100f;
@@ -1808,7 +1808,7 @@ public class CameraControls : MonoBehaviour {
                     end: { }
 
                     if (escapeCamera.reference.cameraType == CameraType.LookYP40 || escapeCamera.reference.cameraType == CameraType.LookY180) {
-                        // Vertical look is limited to between 0 and 40 degrees.
+                        // Vertical look is limited to between 0 and 40 degrees (-90 and 90 for LookY180).
                         escapeCamera.axisY = Mathf.Clamp(escapeCamera.commitedAxisY + difference.y * 20f, escapeCamera.reference.cameraType == CameraType.LookY180 ? -90f : 0f, escapeCamera.reference.cameraType == CameraType.LookY180 ? 90f : 40f);
                         if (type == InteractionEventType.DragEnd) {
                             escapeCamera.commitedAxisY = escapeCamera.axisY;
