@@ -68,6 +68,28 @@ public static class Play
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
 
+    /// <summary>Taps the inventory slot (selects or deselects its item).</summary>
+    public static void tapSlot(int slot) { tapAt(InGameUI.slots[slot].GetComponent<RectTransform>().position); }
+
+    /// <summary>Uses the item in the slot on the element: selects it unless it is selected, then taps the element.</summary>
+    public static void use(int slot, Element target)
+    {
+        if (CameraControls.selectedItemIndex != slot) {
+            tapSlot(slot);
+        }
+        tap(target);
+    }
+
+    /// <summary>
+    /// Checks that the quest is the next one open, plays the moves and checks that they solved it.
+    /// </summary>
+    public static void solve(string quest, System.Action moves)
+    {
+        Xunit.Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Xunit.Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
     /// <summary>Taps a note, waits for it to open and closes it with the note button's action (the stand-in's Button has no click).</summary>
     public static void takeNote(Element note)
     {
