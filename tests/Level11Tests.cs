@@ -10,14 +10,6 @@ using L = LevelBase11;
 /// </summary>
 public class Level11Tests
 {
-    /// <summary>Plays the moves that solve the next quest in hint order, and checks it leaves openQuests.</summary>
-    static void solves(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
     /// <summary>Taps a segment or mirror, resting on one of its steps of 1/steps, until it rests at goal.</summary>
     static void turnTo(Element element, float goal, int steps)
     {
@@ -56,7 +48,7 @@ public class Level11Tests
         Element[] doors = { L.p1Door, L.p2Door, L.p3Door, L.p4Door };
         Element[] enters = { L.buildingOneEnterZoom, L.buildingTwoEnterZoom, L.buildingThreeEnterZoom, L.buildingFourEnterZoom };
         for (int i = 0; i < 4; i++) {
-            solves("OpenDoor" + (i + 1), () => {
+            Play.solve("OpenDoor" + (i + 1), () => {
                 foreach (Element segment in pillars[i]) {
                     Assert.False(LevelBase.wasStamped(doors[i]));
                     turnTo(segment, 0f, 6);
@@ -88,7 +80,7 @@ public class Level11Tests
         // The laser case is dragged up in a view that gives drags to elements.
         Play.tap(L.buildingOneZoom);
         Play.wait(1f);
-        solves("SetLaserPillar1", () => {
+        Play.solve("SetLaserPillar1", () => {
             Play.drag(L.laserOrigin, new Vector2(0f, 100f));
             Play.wait(1.5f);
         });
@@ -98,19 +90,16 @@ public class Level11Tests
         Assert.False(L.laser3.visible);
         Assert.Contains("SetLaserPillar3", LevelBase.openQuests);
         turnTo(L.r4, 0.25f, 4);
-        solves("SetLaserPillar2", () => turnTo(L.r3, 0f, 4));
-        solves("SetLaserPillar3", () => turnTo(L.r4, 0f, 4));
+        Play.solve("SetLaserPillar2", () => turnTo(L.r3, 0f, 4));
+        Play.solve("SetLaserPillar3", () => turnTo(L.r4, 0f, 4));
         Assert.False(LevelBase.wasStamped(L.p5Door));
-        solves("SetLaserPillar4", () => turnTo(L.r2, 0f, 4));
+        Play.solve("SetLaserPillar4", () => turnTo(L.r2, 0f, 4));
         Assert.True(LevelBase.wasStamped(L.p5Door));
         Play.wait(3.5f);
         Assert.True(L.buildingFiveEnterZoom.visible);
 
-        solves("GetKey", () => Play.tap(L.item_chestKeyFloor));
-        solves("UseKey", () => {
-            Play.tapAt(InGameUI.slots[0].GetComponent<RectTransform>().position);
-            Play.tap(L.placeKey);
-        });
+        Play.solve("GetKey", () => Play.tap(L.item_chestKeyFloor));
+        Play.solve("UseKey", () => Play.use(0, L.placeKey));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
         Play.tap(L.portal);

@@ -12,19 +12,10 @@ using L = LevelBase12;
 /// </summary>
 public class Level12Tests
 {
-    static void solves(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
     /// <summary>Selects the inventory slot holding the item and taps the element to use it on.</summary>
     static void use(int itemId, Element target)
     {
-        int slot = Array.FindIndex(CameraControls.inventory, item => item != null && item.itemId == itemId);
-        Play.tapAt(InGameUI.slots[slot].GetComponent<RectTransform>().position);
-        Play.tap(target);
+        Play.use(Array.FindIndex(CameraControls.inventory, item => item != null && item.itemId == itemId), target);
     }
 
     static void takeNote(Element note, int bit)
@@ -42,11 +33,11 @@ public class Level12Tests
         Play.wait(1.2f);
         takeNote(L.note2, 2);
 
-        solves("GetSymbol4", () => Play.tap(L.item_symbol4));
+        Play.solve("GetSymbol4", () => Play.tap(L.item_symbol4));
         // The ring stays put until the ground puzzle lifts p4.
         Play.tap(L.item_ringKeyPickup);
         Assert.True(L.item_ringKeyPickup.visible);
-        solves("GetRing", () => {
+        Play.solve("GetRing", () => {
             Play.tap(L.groundPuzzleZoom);
             Play.wait(1f);
             Play.drag(L.p1, new Vector2(0f, -150f));
@@ -55,9 +46,9 @@ public class Level12Tests
         Play.tap(L.insideZoom);
         Play.wait(1f);
         Assert.Equal("camGroundPuzzle", Play.view.reference.name);
-        solves("OpenDoor", () => use(ring, L.screw));
-        solves("GetRaiser", () => Play.tap(L.item_raiserPickup));
-        solves("OpenElevatorCover", () => {
+        Play.solve("OpenDoor", () => use(ring, L.screw));
+        Play.solve("GetRaiser", () => Play.tap(L.item_raiserPickup));
+        Play.solve("OpenElevatorCover", () => {
             Play.tap(L.insideZoom);
             Play.wait(1f);
             Play.tap(L.leftMachineZoom);
@@ -73,8 +64,8 @@ public class Level12Tests
         Play.tap(L.raiserLeft);
         Play.wait(0.5f);
         Assert.Equal(0f, L.rock.current);
-        solves("GetSymbol6", () => Play.tap(L.item_symbol6));
-        solves("GetSymbol3", () => Play.tap(L.symbolFw));
+        Play.solve("GetSymbol6", () => Play.tap(L.item_symbol6));
+        Play.solve("GetSymbol3", () => Play.tap(L.symbolFw));
 
         // The elevator lever: up raises the elevator, the middle stops it, down lowers it.
         Play.tap(L.insideZoom);
@@ -96,14 +87,14 @@ public class Level12Tests
         Play.wait(1f);
         Assert.Equal("camTopChest", Play.view.reference.name);
 
-        solves("LowerChest", () => {
+        Play.solve("LowerChest", () => {
             use(raiser, L.placeRaiserTop);
             Play.drag(L.topP, new Vector2(0f, -150f));
             Play.drag(L.topLever, new Vector2(0f, -100f), 60);
             Play.wait(4.5f);
         });
         Play.wait(3f);
-        solves("GetSymbol1", () => Play.tap(L.item_symbol1));
+        Play.solve("GetSymbol1", () => Play.tap(L.item_symbol1));
 
         Play.drag(L.elevatorLever, new Vector2(0f, -32f));
         Play.wait(10.5f);
@@ -119,7 +110,7 @@ public class Level12Tests
         float[] pushes = { 0.7f, 0.3f, 1.2f };
         string[] names = { "First", "Second", "Third" };
         for (int i = 0; i < 3; i++) {
-            solves("Solve" + names[i] + "Hand", () => {
+            Play.solve("Solve" + names[i] + "Hand", () => {
                 Play.tap(zooms[i]);
                 Play.wait(1f);
                 Play.drag(hands[i], new Vector2(pushes[i] / 0.5f * 32f, 0f));
@@ -127,8 +118,8 @@ public class Level12Tests
             });
         }
         Play.wait(2f);
-        solves("GetSymbol5", () => Play.tap(L.item_symbol5));
-        solves("SolveRotations", () => {
+        Play.solve("GetSymbol5", () => Play.tap(L.item_symbol5));
+        Play.solve("SolveRotations", () => {
             Play.tap(L.blockPuzzleZoom);
             Play.wait(1f);
             foreach (Element spinner in L.upSList) {
@@ -137,7 +128,7 @@ public class Level12Tests
             Play.wait(1f);
         });
         Play.wait(5f);
-        solves("GetSymbol2", () => Play.tap(L.item_symbol2));
+        Play.solve("GetSymbol2", () => Play.tap(L.item_symbol2));
         // Slot n takes Symbol4, 5, 6, 1, 2, 3: with the last two swapped the chest key stays put;
         // a placed symbol is taken back by a tap.
         Element[] slots = { L.slot1, L.slot2, L.slot3, L.slot4, L.slot5, L.slot6 };
@@ -148,12 +139,12 @@ public class Level12Tests
         Assert.False(LevelBase.wasStamped(L.puller));
         Play.tap(L.item_symbol3);
         Play.tap(L.item_symbol2);
-        solves("GetChestKey", () => {
+        Play.solve("GetChestKey", () => {
             use(symbol1 + 1, L.slot5);
             use(symbol1 + 2, L.slot6);
         });
         Play.tap(L.item_bp4);
-        solves("GetKey", () => {
+        Play.solve("GetKey", () => {
             use(chestKey, L.slot);
             Play.wait(1.5f);
             Play.tap(L.item_portalKey);
@@ -168,7 +159,7 @@ public class Level12Tests
         Play.wait(3.5f);
         takeNote(L.note3, 4);
 
-        solves("UseKey", () => use(key, L.portalPlacement));
+        Play.solve("UseKey", () => use(key, L.portalPlacement));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
         Play.tap(L.portal);
