@@ -56,7 +56,8 @@ public static class SceneBuilder
 
     public static bool isCamera(string name)
     {
-        return name.StartsWith("cam") || name.EndsWith("Via") || name == "autoCamera";
+        // Level 5's cam*Zoom elements are tap areas that push a camera, not cameras.
+        return name.StartsWith("cam") && !name.EndsWith("Zoom") || name.EndsWith("Via") || name == "autoCamera";
     }
 
     /// <summary>The level's element names: LevelBaseN's Element fields, then the members of its lists.</summary>
