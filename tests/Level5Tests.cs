@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using L = LevelBase5;
+
+/// <summary>
+/// Level 5 played to its portal through taps only, quest by quest in hint order.
+/// </summary>
+public class Level5Tests
+{
+    /// <summary>Plays one quest: it is the next hint before and leaves openQuests after.</summary>
+    static void solve(string quest, float wait, params Element[] taps)
+    {
+        Assert.Equal(quest, LevelBase.openQuests.FirstOrDefault());
+        foreach (Element e in taps) {
+            Play.tap(e);
+        }
+        Play.wait(wait);
+        Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    static Element[] g(params int[] n) { return n.Select(i => L.gList[i - 1]).ToArray(); }
+
+    static void useItem(int slot, Element on)
+    {
+        Play.tapAt(InGameUI.slots[slot].transform.position);
+        Play.tap(on);
+    }
+
+    [Fact]
+    public void PlaysToPortal()
+    {
+        Play.start(5);
+        Assert.Equal(15, LevelBase.openQuests.Count);
+
+        solve("OpenBridge", 3f, g(14, 15, 18, 19, 20, 23, 25));
+        // The bridge's pattern leaves the door shut, and its zoom leads nowhere yet.
+        Play.tap(L.camEnterZoom);
+        Play.wait(1f);
+        Assert.False(LevelBase.wasStamped(L.doorLeft));
+        Assert.Equal("camMain", CameraControls.cameraStack.Last().reference.name);
+
+        solve("OpenDoor", 3.5f, g(2, 3, 4, 7, 9, 10, 12, 16, 17, 21));
+        Play.tap(L.camEnterZoom);
+        Play.wait(1f);
+        Assert.Equal("camEnter", CameraControls.cameraStack.Last().reference.name);
+
+        solve("GetScrewHallway", 0.5f, L.item_bp3);
+        solve("GetScrewWater", 0.5f, L.item_bp4);
+        solve("GetScrewDevice", 0.5f, L.item_bp2);
+        solve("GetScrewTop", 0.5f, L.item_bp5);
+        solve("PressKey1", 4.5f, L.b1);
+        solve("PressKey2", 4.5f, L.b2);
+        solve("PressKey3", 4.5f, L.b3);
+        solve("PressKey4", 0.5f, L.b4);
+        Play.wait(20f);
+        Assert.True(LevelBase.wasStamped(L.rotatingPillar));
+
+        Assert.Equal("SolveSlider", LevelBase.openQuests.First());
+        foreach (Element lever in new[] { L.leverOne, L.leverTwo, L.leverThree, L.leverOne, L.leverTwo, L.leverOne }) {
+            Play.tap(lever);
+            Play.wait(1f);
+        }
+        Play.wait(4f);
+        Assert.DoesNotContain("SolveSlider", LevelBase.openQuests);
+
+        solve("GetScrew5", 0.5f, L.item_bp1);
+
+        // Inventory: bp3, bp4, bp2, bp5, bp1. The bridge wants slots 0, 3, 5, 6 and 8.
+        Assert.Equal("ComboBridge", LevelBase.openQuests.First());
+        int[] bridge = { 0, 3, 5, 6, 8 };
+        for (int i = 0; i < 5; i++) {
+            useItem(i, L.bpPlacementList[bridge[i]]);
+        }
+        Play.wait(4f);
+        Assert.DoesNotContain("ComboBridge", LevelBase.openQuests);
+
+        // The key wants slots 0, 1, 2, 7 and 10: the blueprints in 3, 5, 6 and 8 move over.
+        Assert.Equal("ComboKey", LevelBase.openQuests.First());
+        foreach (Element bp in new[] { L.item_bp4, L.item_bp2, L.item_bp5, L.item_bp1 }) {
+            Play.tap(bp);
+        }
+        int[] key = { 1, 2, 7, 10 };
+        for (int i = 0; i < 4; i++) {
+            useItem(i, L.bpPlacementList[key[i]]);
+        }
+        Play.wait(4.5f);
+        Assert.DoesNotContain("ComboKey", LevelBase.openQuests);
+
+        Assert.Equal("PlaceKey", LevelBase.openQuests.First());
+        Play.tap(L.item_chestKeyPickup);
+        useItem(0, L.placeKey);
+        Play.wait(1f);
+        Assert.Empty(LevelBase.openQuests);
+
+        Play.tap(L.portal);
+        Play.wait(3f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[4]);
+    }
+}
