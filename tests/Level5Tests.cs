@@ -97,5 +97,42 @@ public class Level5Tests
         Play.tap(L.portal);
         Play.wait(3f);
         Assert.Equal(1, PlayerSave.current.levelFinished[4]);
+        Assert.Contains("MainMenu", EngineHost.LoadedScenes);
+    }
+
+    /// <summary>A note taken is marked collected and leaves the scene.</summary>
+    static void take(Element note, int bit)
+    {
+        Play.tap(note);
+        Play.wait(1.5f);
+        Assert.Equal(bit, PlayerSave.current.notesCollected[4]);
+        Assert.False(note.visible);
+    }
+
+    /// <summary>
+    /// Note 1 lies free; note 2 waits for its lever, note 3 for the flap that an alternating block
+    /// pattern opens. An open note holds input, so each is taken from a fresh start.
+    /// </summary>
+    [Fact]
+    public void NotesTakenOnceReachable()
+    {
+        Play.start(5);
+        Play.tap(L.note2);
+        Play.tap(L.note3);
+        Play.wait(1.5f);
+        Assert.Equal(0, PlayerSave.current.notesCollected[4]);
+        take(L.note1, 1);
+
+        Play.start(5);
+        Play.tap(L.note2Lever);
+        Play.wait(1f);
+        take(L.note2, 2);
+
+        Play.start(5);
+        foreach (Element e in g(2, 4, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24)) {
+            Play.tap(e);
+        }
+        Play.wait(4f);
+        take(L.note3, 4);
     }
 }
