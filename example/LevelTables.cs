@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// The numbers a level's scene needs that no code gives, one table per level id: how many members
@@ -12,7 +13,36 @@ public static class LevelTables
     {
         public Dictionary<string, int> lists = new Dictionary<string, int>();
         public Dictionary<string, Tag[]> tags = new Dictionary<string, Tag[]>();
+        /// <summary>Elements set apart from the grid, at these positions.</summary>
+        public Dictionary<string, Vector3> places = new Dictionary<string, Vector3>();
+        /// <summary>Laser elements (laserMaxLength set) by the ball they hang from; the ball's turn aims them.</summary>
+        public Dictionary<string, string> lasers = new Dictionary<string, string>();
     }
+
+    /// <summary>
+    /// Level 8's balls turn by their yaw only (the crane's euler y, within its camera's limits), and
+    /// a beam runs along the ball's local x (CameraControls casts along transform.right). The
+    /// receivers lie 10 units from a ball on the yaw that aims it at them: l1..l4 and r2 from the
+    /// left ball (140..250), r1..r4 from the right one (140..225); r2, which both reach, on both lines.
+    /// </summary>
+    public static readonly Dictionary<string, float> leftBallYaws = new Dictionary<string, float> { ["l1"] = 150f, ["l2"] = 165f, ["l3"] = 180f, ["l4"] = 195f, ["r2"] = 225f };
+    public static readonly Dictionary<string, float> rightBallYaws = new Dictionary<string, float> { ["r2"] = 150f, ["r3"] = 175f, ["r4"] = 195f, ["r1"] = 215f };
+
+    /// <summary>The balls and receivers, 100 units below the grid, where no beam meets anything else.</summary>
+    static Dictionary<string, Vector3> level8Places()
+    {
+        Vector3 left = new Vector3(0f, -100f, 30f), right = left + beam(leftBallYaws["r2"]) - beam(rightBallYaws["r2"]);
+        Dictionary<string, Vector3> places = new Dictionary<string, Vector3> { ["smallBallLeft"] = left, ["smallBallRight"] = right };
+        foreach (KeyValuePair<string, float> aim in leftBallYaws) {
+            places[aim.Key] = left + beam(aim.Value);
+        }
+        foreach (KeyValuePair<string, float> aim in rightBallYaws) {
+            places[aim.Key] = right + beam(aim.Value);
+        }
+        return places;
+    }
+
+    static Vector3 beam(float yaw) { return Quaternion.Euler(0f, yaw, 0f) * Vector3.right * 10f; }
 
     public static Tag forward(string target) { return new Tag { name = "fw", properties = new[] { target } }; }
 
@@ -21,7 +51,8 @@ public static class LevelTables
         // item_bpList: bp1..bp5 (Items enum); bList: b1..b4; camUpViaList: the via path to camUp.
         [5] = new Table { lists = { ["b"] = 4, ["bpPlacement"] = 12, ["camUpVia"] = 2, ["g"] = 25, ["item_bp"] = 5 } },
         // Every member is also a field: gateFirstRot_1..7, gateSecondRot_1..20, l1..4, p1c1..4, p2c1..4, r1..4.
-        [8] = new Table { lists = { ["gateFirstRot_"] = 7, ["gateSecondRot_"] = 20, ["l"] = 4, ["p1c"] = 4, ["p2c"] = 4, ["r"] = 4 } },
+        [8] = new Table { lists = { ["gateFirstRot_"] = 7, ["gateSecondRot_"] = 20, ["l"] = 4, ["p1c"] = 4, ["p2c"] = 4, ["r"] = 4 },
+            places = level8Places(), lasers = { ["smallBallLaserLeft"] = "smallBallLeft", ["smallBallLaserRight"] = "smallBallRight" } },
         // monolith1..21 (13-15 are not named; 14 is monolithstatic14), placedStick2..19 by slot number.
         [9] = new Table { lists = { ["monolith"] = 21, ["placedStick"] = 19 } },
         // g/h/j/b: the 9 slots of a hintMap row (hintMap[row * 9 + i]); blinkShort/Long1..4.

@@ -87,7 +87,7 @@ public static class SceneBuilder
 
         Mesh cube = cubeMesh();
         Material material = new Material(Shader.Find("Standard")) { name = "Default" };
-        List<string> gridNames = names.Where(n => !isCamera(n)).ToList();
+        List<string> gridNames = names.Where(n => !isCamera(n) && !table.places.ContainsKey(n) && !table.lasers.ContainsKey(n)).ToList();
         int columns = (int)Math.Ceiling(Math.Sqrt(gridNames.Count * GridArea.width / GridArea.height));
         int rows = (int)Math.Ceiling(gridNames.Count / (float)Math.Max(columns, 1));
         float cell = Math.Min(GridArea.width / Math.Max(columns, 1), GridArea.height / Math.Max(rows, 1));
@@ -113,6 +113,13 @@ public static class SceneBuilder
                 obj.transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
                 collider.enabled = false;
             }
+            else if (table.places.ContainsKey(name) || table.lasers.ContainsKey(name)) {
+                // Set apart with no frames, so a state change leaves it where it is. A laser hangs
+                // from its ball at its centre, its box off: its beam is not a thing to hit.
+                obj.transform.localScale = Vector3.one * size;
+                obj.transform.localPosition = table.places.ContainsKey(name) ? table.places[name] : Vector3.zero;
+                collider.enabled = table.places.ContainsKey(name);
+            }
             else {
                 // Cell centres row by row from the top left; the element's state moves it straight
                 // away from the camera, so it stays at its screen point.
@@ -129,6 +136,11 @@ public static class SceneBuilder
             instances.Add(instance);
         }
         container.levelData = new LevelData { instances = instances.ToArray() };
+        foreach (KeyValuePair<string, string> laser in table.lasers) {
+            Transform beam = level.transform.Find(laser.Key);
+            beam.SetParent(level.transform.Find(laser.Value), false);
+            beam.localScale = Vector3.one;
+        }
 
         // Objects that level scripts find by name.
         new GameObject("PParticlesSand").AddComponent<ParticleSystem>();
