@@ -504,7 +504,7 @@ public class Level8 : LevelBase8
                         if (laserFourth.visible) laserVisible = false;
                         break;
                 }
-                if (laserVisible)
+                if (laserVisible && dFrontLasers == -1)
                 {
                     stampTimer(ref dFrontLasers);
                     CameraControls.showActionCamera(camFinalRing, 2);
@@ -687,7 +687,7 @@ public class Level8 : LevelBase8
         }
         // rightHit is read again when the timer ends. If the balls moved during the second,
         // whatever slot rightHit now holds gets lit.
-        if (waitForTimer(ref dFrontLasers, 1))
+        if (waitForTimer(ref dFrontLasers, 1, true))
         {
             // Only an unlit beam is turned on. Each lit beam calls openKeyPillarIfCorrect, and the
             // call that completes all four triggers the pillar.
