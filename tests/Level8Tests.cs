@@ -88,13 +88,22 @@ public class Level8Tests
         Play.wait(3.5f);
         solved("RightRotationLaser");
 
-        // A beam lights when both balls hold the same slot: l1 and r3 the first, l2 and r4 the
-        // second, l3 and r2 the third, l4 and r1 the fourth.
-        string[][] pairs = { new[] { "LaserSnake", "l1", "r3" }, new[] { "LaserRocket", "l3", "r2" }, new[] { "LaserHang", "l4", "r1" }, new[] { null, "l2", "r4" } };
+        // A wrong move: the balls on different slots light nothing.
+        Play.tap(L.leftBallZoom);
+        Play.wait(1f);
+        aim(L.smallBallLeft, LevelTables.leftBallYaws["l2"]);
+        Play.tap(L.rightBallZoom);
+        Play.wait(1f);
+        aim(L.smallBallRight, LevelTables.rightBallYaws["r3"]);
+        Play.wait(1.5f);
+        Assert.False(L.laserFirst.visible);
+        next("LaserSnake");
+
+        // A beam lights when both balls hold the same slot: l1 and r3 the first, l3 and r2 the
+        // third, l4 and r1 the fourth. The second (l2 and r4) is lit from the start.
+        string[][] pairs = { new[] { "LaserSnake", "l1", "r3" }, new[] { "LaserRocket", "l3", "r2" }, new[] { "LaserHang", "l4", "r1" } };
         foreach (string[] pair in pairs) {
-            if (pair[0] != null) {
-                next(pair[0]);
-            }
+            next(pair[0]);
             Play.tap(L.rightBallZoom);
             Play.wait(1f);
             aim(L.smallBallRight, LevelTables.rightBallYaws[pair[2]]);
@@ -104,10 +113,45 @@ public class Level8Tests
             aim(L.smallBallLeft, LevelTables.leftBallYaws[pair[1]]);
             Assert.Equal(pair[1], L.smallBallLaserLeft.laserHit?.name);
             Play.wait(3.5f);
-            if (pair[0] != null) {
-                solved(pair[0]);
-            }
+            solved(pair[0]);
         }
         Assert.True(L.laserFirst.visible && L.laserSecond.visible && L.laserThird.visible && L.laserFourth.visible);
+
+        // Both beams on r2 open the flap over note 3.
+        aim(L.smallBallLeft, LevelTables.leftBallYaws["r2"]);
+        Play.tap(L.rightBallZoom);
+        Play.wait(1f);
+        aim(L.smallBallRight, LevelTables.rightBallYaws["r2"]);
+        Play.wait(3.5f);
+        Assert.True(L.note3.usable);
+
+        // The floor key waits for the shelf key in the shelf's keyhole, and the portal cover's
+        // keyhole (opened by the four beams) takes it next.
+        next("GetKey");
+        Play.tap(L.shelfZoom);
+        Play.tap(L.item_chestKeyFloor);
+        solved("GetScrew");
+        Assert.Contains("GetKey", LevelBase.openQuests);
+        useItem(0, L.shelfKeyhole);
+        Play.wait(1.5f);
+        Play.tap(L.item_chestKeyFloor);
+        solved("GetKey");
+        Play.tap(L.item_shelfKey);
+        Play.wait(1.5f);
+
+        next("PlaceKey");
+        useItem(1, L.portalCoverKeyhole);
+        Play.wait(1.5f);
+        Play.tap(L.portalZoom);
+        Play.wait(1.5f);
+        Assert.Equal("camPortal", CameraControls.cameraStack.Last().reference.name);
+        useItem(0, L.placeKey);
+        Play.wait(1f);
+        Assert.Empty(LevelBase.openQuests);
+
+        Play.tap(L.portal);
+        Play.wait(3f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[7]);
+        Assert.Contains("MainMenu", EngineHost.LoadedScenes);
     }
 }
