@@ -154,4 +154,42 @@ public class Level8Tests
         Assert.Equal(1, PlayerSave.current.levelFinished[7]);
         Assert.Contains("MainMenu", EngineHost.LoadedScenes);
     }
+
+    static void take(Element note, int bits)
+    {
+        Play.tap(note);
+        Play.wait(1.5f);
+        Assert.Equal(bits, PlayerSave.current.notesCollected[7]);
+        Assert.False(note.visible);
+    }
+
+    /// <summary>
+    /// Note 1 lies free, note 2 under its rock, note 3 behind the flap both beams on r2 open (the
+    /// script makes it usable then, but never unusable before). An open note holds input, so each
+    /// is taken from a fresh start.
+    /// </summary>
+    [Fact]
+    public void NotesTakenOnceReachable()
+    {
+        Play.start(8);
+        take(L.note1, 1);
+
+        Play.start(8);
+        Play.tap(L.noteRock);
+        Play.wait(1.5f);
+        take(L.note2, 2);
+
+        Play.start(8);
+        turn(L.p1cList, new[] { 1, 2, 1, 0 });
+        turn(L.p2cList, new[] { 1, 2, 1, 0 });
+        Play.wait(3.5f);
+        Play.tap(L.leftBallZoom);
+        Play.wait(1f);
+        aim(L.smallBallLeft, LevelTables.leftBallYaws["r2"]);
+        Play.tap(L.rightBallZoom);
+        Play.wait(1f);
+        aim(L.smallBallRight, LevelTables.rightBallYaws["r2"]);
+        Play.wait(3.5f);
+        take(L.note3, 4);
+    }
 }
