@@ -56,8 +56,7 @@ public static class SceneBuilder
 
     public static bool isCamera(string name)
     {
-        // Level 5's cam*Zoom elements are tap areas that push a camera, not cameras.
-        return name.StartsWith("cam") && !name.EndsWith("Zoom") || name.EndsWith("Via") || name == "autoCamera";
+        return (name.StartsWith("cam") && !name.EndsWith("Zoom")) || name.EndsWith("Via") || name == "autoCamera";
     }
 
     /// <summary>The level's element names: LevelBaseN's Element fields, then the members of its lists.</summary>
@@ -140,6 +139,9 @@ public static class SceneBuilder
             Transform beam = level.transform.Find(laser.Key);
             beam.SetParent(level.transform.Find(laser.Value), false);
             beam.localScale = Vector3.one;
+        }
+        foreach (KeyValuePair<string, string> crane in table.cranes) {
+            level.transform.Find(crane.Key).SetParent(level.transform.Find(crane.Value), true);
         }
 
         // Objects that level scripts find by name.

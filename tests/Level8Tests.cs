@@ -33,15 +33,22 @@ public class Level8Tests
     }
 
     /// <summary>
-    /// Turns the ball to the yaw: a drag's frame turns it 15 degrees per drag unit (32 pixels), and
-    /// the first still press brings it within its camera's limits.
+    /// Goes to the ball's view, turns the ball to the yaw and comes back: a drag's frame turns it
+    /// 15 degrees per drag unit (32 pixels), and the first still press brings it within its limits.
+    /// Back waits out the action camera a hit may show.
     /// </summary>
-    static void aim(Element ball, float yaw)
+    static void aim(bool left, string receiver)
     {
+        Element ball = left ? L.smallBallLeft : L.smallBallRight;
+        float yaw = (left ? LevelTables.leftBallYaws : LevelTables.rightBallYaws)[receiver];
+        Play.tap(left ? L.leftBallZoom : L.rightBallZoom);
+        Play.wait(2f);
         Play.dragAt(free, Vector2.zero, 1);
-        float now = ball.gameObject.transform.eulerAngles.y;
-        Play.dragAt(free, new Vector2((now - yaw) / 15f * 32f, 0f), 20);
-        Play.wait(0.2f);
+        Play.dragAt(free, new Vector2((ball.gameObject.transform.eulerAngles.y - yaw) / 15f * 32f, 0f), 20);
+        Play.wait(3.5f);
+        Assert.Equal(receiver, (left ? L.smallBallLaserLeft : L.smallBallLaserRight).laserHit?.name);
+        Play.back();
+        Play.wait(1f);
     }
 
     static void useItem(int slot, Element on)
@@ -89,12 +96,8 @@ public class Level8Tests
         solved("RightRotationLaser");
 
         // A wrong move: the balls on different slots light nothing.
-        Play.tap(L.leftBallZoom);
-        Play.wait(1f);
-        aim(L.smallBallLeft, LevelTables.leftBallYaws["l2"]);
-        Play.tap(L.rightBallZoom);
-        Play.wait(1f);
-        aim(L.smallBallRight, LevelTables.rightBallYaws["r3"]);
+        aim(true, "l2");
+        aim(false, "r3");
         Play.wait(1.5f);
         Assert.False(L.laserFirst.visible);
         next("LaserSnake");
@@ -104,25 +107,15 @@ public class Level8Tests
         string[][] pairs = { new[] { "LaserSnake", "l1", "r3" }, new[] { "LaserRocket", "l3", "r2" }, new[] { "LaserHang", "l4", "r1" } };
         foreach (string[] pair in pairs) {
             next(pair[0]);
-            Play.tap(L.rightBallZoom);
-            Play.wait(1f);
-            aim(L.smallBallRight, LevelTables.rightBallYaws[pair[2]]);
-            Assert.Equal(pair[2], L.smallBallLaserRight.laserHit?.name);
-            Play.tap(L.leftBallZoom);
-            Play.wait(1f);
-            aim(L.smallBallLeft, LevelTables.leftBallYaws[pair[1]]);
-            Assert.Equal(pair[1], L.smallBallLaserLeft.laserHit?.name);
-            Play.wait(3.5f);
+            aim(false, pair[2]);
+            aim(true, pair[1]);
             solved(pair[0]);
         }
         Assert.True(L.laserFirst.visible && L.laserSecond.visible && L.laserThird.visible && L.laserFourth.visible);
 
         // Both beams on r2 open the flap over note 3.
-        aim(L.smallBallLeft, LevelTables.leftBallYaws["r2"]);
-        Play.tap(L.rightBallZoom);
-        Play.wait(1f);
-        aim(L.smallBallRight, LevelTables.rightBallYaws["r2"]);
-        Play.wait(3.5f);
+        aim(true, "r2");
+        aim(false, "r2");
         Assert.True(L.note3.usable);
 
         // The floor key waits for the shelf key in the shelf's keyhole, and the portal cover's
@@ -181,15 +174,13 @@ public class Level8Tests
 
         Play.start(8);
         turn(L.p1cList, new[] { 1, 2, 1, 0 });
+        Play.wait(3.5f);
         turn(L.p2cList, new[] { 1, 2, 1, 0 });
         Play.wait(3.5f);
         Play.tap(L.leftBallZoom);
         Play.wait(1f);
-        aim(L.smallBallLeft, LevelTables.leftBallYaws["r2"]);
-        Play.tap(L.rightBallZoom);
-        Play.wait(1f);
-        aim(L.smallBallRight, LevelTables.rightBallYaws["r2"]);
-        Play.wait(3.5f);
+        aim(true, "r2");
+        aim(false, "r2");
         take(L.note3, 4);
     }
 }
