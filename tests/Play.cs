@@ -47,6 +47,13 @@ public static class Play
 
     public static void wait(float seconds) { EngineHost.Run(seconds); }
 
+    /// <summary>Selects the inventory slot's item with a tap on the slot, then taps the element to use it on.</summary>
+    public static void useItem(int slot, Element on)
+    {
+        tapAt(InGameUI.slots[slot].transform.position);
+        tap(on);
+    }
+
     /// <summary>The view on top of the camera stack.</summary>
     public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
 
