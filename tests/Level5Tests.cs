@@ -22,12 +22,6 @@ public class Level5Tests
 
     static Element[] g(params int[] n) { return n.Select(i => L.gList[i - 1]).ToArray(); }
 
-    static void useItem(int slot, Element on)
-    {
-        Play.tapAt(InGameUI.slots[slot].transform.position);
-        Play.tap(on);
-    }
-
     [Fact]
     public void PlaysToPortal()
     {
@@ -39,12 +33,12 @@ public class Level5Tests
         Play.tap(L.camEnterZoom);
         Play.wait(1f);
         Assert.False(LevelBase.wasStamped(L.doorLeft));
-        Assert.Equal("camMain", CameraControls.cameraStack.Last().reference.name);
+        Assert.Equal("camMain", Play.view.reference.name);
 
         solve("OpenDoor", 3.5f, g(2, 3, 4, 7, 9, 10, 12, 16, 17, 21));
         Play.tap(L.camEnterZoom);
         Play.wait(1f);
-        Assert.Equal("camEnter", CameraControls.cameraStack.Last().reference.name);
+        Assert.Equal("camEnter", Play.view.reference.name);
 
         solve("GetScrewHallway", 0.5f, L.item_bp3);
         solve("GetScrewWater", 0.5f, L.item_bp4);
@@ -71,7 +65,7 @@ public class Level5Tests
         Assert.Equal("ComboBridge", LevelBase.openQuests.First());
         int[] bridge = { 0, 3, 5, 6, 8 };
         for (int i = 0; i < 5; i++) {
-            useItem(i, L.bpPlacementList[bridge[i]]);
+            Play.useItem(i, L.bpPlacementList[bridge[i]]);
         }
         Play.wait(4f);
         Assert.DoesNotContain("ComboBridge", LevelBase.openQuests);
@@ -83,14 +77,14 @@ public class Level5Tests
         }
         int[] key = { 1, 2, 7, 10 };
         for (int i = 0; i < 4; i++) {
-            useItem(i, L.bpPlacementList[key[i]]);
+            Play.useItem(i, L.bpPlacementList[key[i]]);
         }
         Play.wait(4.5f);
         Assert.DoesNotContain("ComboKey", LevelBase.openQuests);
 
         Assert.Equal("PlaceKey", LevelBase.openQuests.First());
         Play.tap(L.item_chestKeyPickup);
-        useItem(0, L.placeKey);
+        Play.useItem(0, L.placeKey);
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 

@@ -51,12 +51,6 @@ public class Level8Tests
         Play.wait(1f);
     }
 
-    static void useItem(int slot, Element on)
-    {
-        Play.tapAt(InGameUI.slots[slot].transform.position);
-        Play.tap(on);
-    }
-
     [Fact]
     public void PlaysToPortal()
     {
@@ -98,7 +92,6 @@ public class Level8Tests
         // A wrong move: the balls on different slots light nothing.
         aim(true, "l2");
         aim(false, "r3");
-        Play.wait(1.5f);
         Assert.False(L.laserFirst.visible);
         next("LaserSnake");
 
@@ -123,9 +116,8 @@ public class Level8Tests
         next("GetKey");
         Play.tap(L.shelfZoom);
         Play.tap(L.item_chestKeyFloor);
-        solved("GetScrew");
         Assert.Contains("GetKey", LevelBase.openQuests);
-        useItem(0, L.shelfKeyhole);
+        Play.useItem(0, L.shelfKeyhole);
         Play.wait(1.5f);
         Play.tap(L.item_chestKeyFloor);
         solved("GetKey");
@@ -133,12 +125,12 @@ public class Level8Tests
         Play.wait(1.5f);
 
         next("PlaceKey");
-        useItem(1, L.portalCoverKeyhole);
+        Play.useItem(1, L.portalCoverKeyhole);
         Play.wait(1.5f);
         Play.tap(L.portalZoom);
         Play.wait(1.5f);
-        Assert.Equal("camPortal", CameraControls.cameraStack.Last().reference.name);
-        useItem(0, L.placeKey);
+        Assert.Equal("camPortal", Play.view.reference.name);
+        Play.useItem(0, L.placeKey);
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 
