@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -27,6 +26,17 @@ public class Level5Tests
     {
         Play.start(5);
         Assert.Equal(15, LevelBase.openQuests.Count);
+
+        // Notes 2 and 3 are shut away; note 1 lies free, note 2 comes out with its lever.
+        Play.tap(L.note2);
+        Play.tap(L.note3);
+        Play.wait(1.5f);
+        Assert.Equal(0, PlayerSave.current.notesCollected[4]);
+        Play.takeNote(L.note1);
+        Play.tap(L.note2Lever);
+        Play.wait(1f);
+        Play.takeNote(L.note2);
+        Assert.Equal(3, PlayerSave.current.notesCollected[4]);
 
         solve("OpenBridge", 3f, g(14, 15, 18, 19, 20, 23, 25));
         // The bridge's pattern leaves the door shut, and its zoom leads nowhere yet.
@@ -88,45 +98,17 @@ public class Level5Tests
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 
+        // With door and bridge open, blocks set to the alternating pattern open the flap over note 3.
+        foreach (Element e in g(3, 6, 7, 8, 9, 15, 17, 19, 21, 22, 23, 24, 25)) {
+            Play.tap(e);
+        }
+        Play.wait(4f);
+        Play.takeNote(L.note3);
+        Assert.Equal(7, PlayerSave.current.notesCollected[4]);
+
         Play.tap(L.portal);
         Play.wait(3f);
         Assert.Equal(1, PlayerSave.current.levelFinished[4]);
         Assert.Contains("MainMenu", EngineHost.LoadedScenes);
-    }
-
-    /// <summary>A note taken is marked collected and leaves the scene.</summary>
-    static void take(Element note, int bit)
-    {
-        Play.tap(note);
-        Play.wait(1.5f);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[4]);
-        Assert.False(note.visible);
-    }
-
-    /// <summary>
-    /// Note 1 lies free; note 2 waits for its lever, note 3 for the flap that an alternating block
-    /// pattern opens. An open note holds input, so each is taken from a fresh start.
-    /// </summary>
-    [Fact]
-    public void NotesTakenOnceReachable()
-    {
-        Play.start(5);
-        Play.tap(L.note2);
-        Play.tap(L.note3);
-        Play.wait(1.5f);
-        Assert.Equal(0, PlayerSave.current.notesCollected[4]);
-        take(L.note1, 1);
-
-        Play.start(5);
-        Play.tap(L.note2Lever);
-        Play.wait(1f);
-        take(L.note2, 2);
-
-        Play.start(5);
-        foreach (Element e in g(2, 4, 6, 8, 10, 12, 14, 16, 18, 20, 22, 24)) {
-            Play.tap(e);
-        }
-        Play.wait(4f);
-        take(L.note3, 4);
     }
 }

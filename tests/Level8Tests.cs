@@ -56,6 +56,10 @@ public class Level8Tests
     {
         Play.start(8);
         Assert.Equal(10, LevelBase.openQuests.Count);
+        Play.takeNote(L.note1);
+        Play.tap(L.noteRock);
+        Play.wait(1.5f);
+        Play.takeNote(L.note2);
 
         next("SolvePipes1");
         Play.tap(L.firstRingPuzzleZoom);
@@ -106,10 +110,13 @@ public class Level8Tests
         }
         Assert.True(L.laserFirst.visible && L.laserSecond.visible && L.laserThird.visible && L.laserFourth.visible);
 
-        // Both beams on r2 open the flap over note 3.
+        // Both beams on r2 open the flap over note 3 (the script makes it usable then, but never
+        // unusable before; the scene's flap covers it).
         aim(true, "r2");
         aim(false, "r2");
         Assert.True(L.note3.usable);
+        Play.takeNote(L.note3);
+        Assert.Equal(7, PlayerSave.current.notesCollected[7]);
 
         // The floor key waits for the shelf key in the shelf's keyhole, and the portal cover's
         // keyhole (opened by the four beams) takes it next.
@@ -138,41 +145,5 @@ public class Level8Tests
         Play.wait(3f);
         Assert.Equal(1, PlayerSave.current.levelFinished[7]);
         Assert.Contains("MainMenu", EngineHost.LoadedScenes);
-    }
-
-    static void take(Element note, int bits)
-    {
-        Play.tap(note);
-        Play.wait(1.5f);
-        Assert.Equal(bits, PlayerSave.current.notesCollected[7]);
-        Assert.False(note.visible);
-    }
-
-    /// <summary>
-    /// Note 1 lies free, note 2 under its rock, note 3 behind the flap both beams on r2 open (the
-    /// script makes it usable then, but never unusable before). An open note holds input, so each
-    /// is taken from a fresh start.
-    /// </summary>
-    [Fact]
-    public void NotesTakenOnceReachable()
-    {
-        Play.start(8);
-        take(L.note1, 1);
-
-        Play.start(8);
-        Play.tap(L.noteRock);
-        Play.wait(1.5f);
-        take(L.note2, 2);
-
-        Play.start(8);
-        turn(L.p1cList, new[] { 1, 2, 1, 0 });
-        Play.wait(3.5f);
-        turn(L.p2cList, new[] { 1, 2, 1, 0 });
-        Play.wait(3.5f);
-        Play.tap(L.leftBallZoom);
-        Play.wait(1f);
-        aim(true, "r2");
-        aim(false, "r2");
-        take(L.note3, 4);
     }
 }
