@@ -75,7 +75,7 @@ public class Level5Tests
         Assert.Equal("ComboBridge", LevelBase.openQuests.First());
         int[] bridge = { 0, 3, 5, 6, 8 };
         for (int i = 0; i < 5; i++) {
-            Play.useItem(i, L.bpPlacementList[bridge[i]]);
+            Play.use(i, L.bpPlacementList[bridge[i]]);
         }
         Play.wait(4f);
         Assert.DoesNotContain("ComboBridge", LevelBase.openQuests);
@@ -87,14 +87,14 @@ public class Level5Tests
         }
         int[] key = { 1, 2, 7, 10 };
         for (int i = 0; i < 4; i++) {
-            Play.useItem(i, L.bpPlacementList[key[i]]);
+            Play.use(i, L.bpPlacementList[key[i]]);
         }
         Play.wait(4.5f);
         Assert.DoesNotContain("ComboKey", LevelBase.openQuests);
 
         Assert.Equal("PlaceKey", LevelBase.openQuests.First());
         Play.tap(L.item_chestKeyPickup);
-        Play.useItem(0, L.placeKey);
+        Play.use(0, L.placeKey);
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 

@@ -124,7 +124,7 @@ public class Level8Tests
         Play.tap(L.shelfZoom);
         Play.tap(L.item_chestKeyFloor);
         Assert.Contains("GetKey", LevelBase.openQuests);
-        Play.useItem(0, L.shelfKeyhole);
+        Play.use(0, L.shelfKeyhole);
         Play.wait(1.5f);
         Play.tap(L.item_chestKeyFloor);
         solved("GetKey");
@@ -132,12 +132,12 @@ public class Level8Tests
         Play.wait(1.5f);
 
         next("PlaceKey");
-        Play.useItem(1, L.portalCoverKeyhole);
+        Play.use(1, L.portalCoverKeyhole);
         Play.wait(1.5f);
         Play.tap(L.portalZoom);
         Play.wait(1.5f);
         Assert.Equal("camPortal", Play.view.reference.name);
-        Play.useItem(0, L.placeKey);
+        Play.use(0, L.placeKey);
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 
