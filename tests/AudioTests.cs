@@ -220,4 +220,53 @@ public class AudioTests
         AudioPlayer.playSoundtracks(AudioPlayer.menuSoundtracks);
         Assert.Equal(0.3f, playingMusic(AudioLib.menuSoundtrack1.clip).volume, 4);
     }
+
+    static float cameraToMain()
+    {
+        return (SceneBuilder.mainCamera.transform.position - LevelBase5.camMain.gameObject.transform.position).magnitude;
+    }
+
+    [Fact]
+    public void TheMovementSoundPlaysWhileTheCameraWalksToItsViewAndFadesOutOnArrival()
+    {
+        // Every camera reference stands at one pose, so the opening walk (30 units onto camMain,
+        // the pair null-camMain) is the one move that travels; Play.start would wait it out.
+        SceneBuilder.reset();
+        EngineHost.EchoLog = false;
+        SceneBuilder.load(5);
+        EngineHost.Frame();
+        Sound walk = LevelBase.movementSounds[0].sound;
+        Play.wait(0.05f);
+        float max = AudioPlayer.getSoundMaxVolume(walk, walk.clipIndex);
+        while (cameraToMain() > 5f) {
+            Assert.True(walk.source.isPlaying);
+            Assert.Equal(max, walk.source.volume, 4);
+            EngineHost.Frame();
+        }
+        Play.wait(0.15f);
+        Assert.InRange(walk.source.volume, 0.01f, max - 0.01f);
+        Play.wait(0.15f);
+        Assert.Equal(0f, walk.source.volume);
+        Assert.False(walk.source.isPlaying);
+    }
+
+    [Fact]
+    public void ASlideSoundFadesInWhileTheDraggedElementMovesAndOutWhenItStops()
+    {
+        Play.start(5);
+        Element lever = LevelBase5.leverFive;
+        Sound slide = lever.soundSlide;
+        Assert.Equal(0f, slide.source.volume);
+        Assert.False(slide.source.isPlaying);
+
+        Play.drag(lever, new Vector2(0f, -15f));
+        Assert.True(lever.current > 0.1f);
+        float max = AudioPlayer.getSoundMaxVolume(slide, slide.clipIndex);
+        Assert.True(slide.source.isPlaying);
+        Assert.InRange(slide.source.volume, 0.8f * max, max);
+        Play.wait(0.3f);
+        Assert.InRange(slide.source.volume, 0.2f * max, 0.8f * max);
+        Play.wait(0.4f);
+        Assert.Equal(0f, slide.source.volume);
+    }
 }
