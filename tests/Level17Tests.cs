@@ -1,0 +1,127 @@
+using System;
+using UnityEngine;
+using Xunit;
+using L = LevelBase17;
+
+/// <summary>
+/// Level 17 played to its portal: the four knight boards, the four timed button rows, the
+/// sequence buttons, the steps and the key, the two laser rooms and the chest.
+/// </summary>
+public class Level17Tests
+{
+    static void solve(string quest, Action moves)
+    {
+        Assert.Equal(quest, LevelBase.openQuests[0]);
+        moves();
+        Assert.DoesNotContain(quest, LevelBase.openQuests);
+    }
+
+    static void go(Element place) { Play.tap(place); Play.wait(1.5f); }
+
+    static void note(Element note, int bit)
+    {
+        Play.tap(note);
+        Play.wait(1.5f);
+        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
+        Play.wait(1f);
+        Assert.Equal(bit, PlayerSave.current.notesCollected[16] & bit);
+    }
+
+    /// <summary>Moves the knight of board k through the glowing cells (a knight's move each) and waits out the action camera.</summary>
+    static void knight(int k, params int[] cells)
+    {
+        foreach (int c in cells) Play.tap("k" + k + "Glow" + c);
+        Play.wait(4f);
+    }
+
+    /// <summary>Pulls the handle down to start the rows, then presses each row's button while its row is lit (1.5 s each).</summary>
+    static void timed(Element start, params Element[] buttons)
+    {
+        Play.drag(start, new Vector2(0f, -200f));
+        Play.wait(0.7f);
+        foreach (Element b in buttons) {
+            Play.tap(b);
+            Play.wait(1.5f - 2f / 60f);
+        }
+        Play.wait(4f);
+    }
+
+    /// <summary>Taps the mirror round a quarter turn at a time until it stands at the stop.</summary>
+    static void turn(Element mirror, float stop)
+    {
+        int taps = ((int)Math.Round((stop - mirror.current) * 4f) + 4) % 4;
+        for (int i = 0; i < taps; i++) { Play.tap(mirror); Play.wait(0.4f); }
+    }
+
+    [Fact]
+    public void LevelSeventeenPlaysToItsPortal()
+    {
+        Play.start(17);
+        note(L.note1, 1);
+        Play.tap(L.noteRock);
+        Play.wait(1.5f);
+        note(L.note2, 2);
+
+        solve("SolveKnight1", () => { go(L.chessPuzzle1Zoom); knight(1, 4, 7, 14, 3, 6, 13, 2, 9, 18, 9, 12, 19); });
+        solve("SolveKnight4", () => { go(L.chessPuzzle2Zoom); knight(4, 11, 2, 13, 4, 7, 18, 9, 12, 3); });
+        solve("SolveKnight3", () => { go(L.frontStepsZoom); go(L.chessPuzzle3Zoom); knight(3, 19, 10, 19, 12, 1, 12, 19, 10, 13, 2, 11, 2, 13, 4, 7, 14, 7, 4, 13, 2, 9); });
+        solve("SolveKnight2", () => { go(L.chessPuzzle4Zoom); knight(2, 1, 12, 3, 12, 9, 18, 7, 16, 7, 18, 11, 8, 5, 8, 11, 2, 13); });
+        Play.wait(2f);
+        go(L.templeEnterZoom);
+        Assert.Equal(L.camTempleEnter, Play.view.reference);
+
+        solve("SolveTimer1", () => { go(L.puzzle1Zoom); timed(L.p1start, L.p1r1b1, L.p1r2b1, L.p1r3b1); });
+        solve("SolveTimer2", () => { go(L.puzzle2Zoom); timed(L.p2start, L.p2r1b1, L.p2r2b2); });
+        solve("SolveTime3", () => { go(L.puzzle3Zoom); timed(L.p3start, L.p3r1b3, L.p3r2b1, L.p3r3b1); });
+        solve("SolveTimer5", () => { go(L.puzzle5Zoom); timed(L.p5start, L.p5r1b3, L.p5r2b2, L.p5r3b2, L.p5r4b3); });
+
+        go(L.buttonsZoom);
+        // A button out of order presses them all and the doors stay shut.
+        Play.tap(L.seqb2);
+        Play.wait(1f);
+        Assert.False(LevelBase.wasStamped(L.door2Left));
+        Assert.Contains("SolveSequence", LevelBase.openQuests);
+        solve("SolveSequence", () => {
+            foreach (Element b in new[] { L.seqb1, L.seqb2, L.seqb3, L.seqb4 }) Play.tap(b);
+            Play.wait(3f);
+        });
+
+        go(L.templeMidStartZoom);
+        go(L.step1r1Area);
+        go(L.step2r2Area);
+        solve("GetKey", () => Play.tap(L.item_chestKeyPickup));
+        go(L.step3r1Area);
+        go(L.step4r3Area);
+        solve("CrossTheBridge", () => go(L.templeEnter2Zoom));
+        solve("SolveRLasers", () => {
+            go(L.laserRightZoom);
+            turn(L.r1, 0f);
+            turn(L.r2, 0f);
+            Play.wait(3f);
+        });
+        solve("SolveBLasers", () => {
+            go(L.laserLeftZoom);
+            // Beam 3 kept on its miss for 10 s opens the flap over note 3.
+            turn(L.b1, 0f);
+            turn(L.b2, 0.25f);
+            Play.wait(14f);
+            note(L.note3, 4);
+            turn(L.b2, 0f);
+            turn(L.b3, 0f);
+            turn(L.b4, 0f);
+            Play.wait(3f);
+        });
+        Play.wait(4f);
+        solve("UseKey", () => {
+            go(L.laserMidZoom);
+            go(L.endLastRoomZoom);
+            Assert.Equal(L.camEnd, Play.view.reference);
+            Play.tapAt(InGameUI.slots[0].transform.position);
+            Play.tap(L.placeKey);
+        });
+        Assert.Empty(LevelBase.openQuests);
+        Play.tap(L.portal);
+        Assert.True(CameraControls.levelEndTimestamp > 0f);
+        Assert.Equal(1, PlayerSave.current.levelFinished[16]);
+    }
+}
