@@ -10,25 +10,13 @@ using L = LevelBase15;
 /// </summary>
 public class Level15Tests
 {
-    static void solve(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
     static void go(Element place) { Play.tap(place); Play.wait(1.5f); }
 
     /// <summary>Presses the button for each length in turn (short 0.2 s, long 1 s).</summary>
     static void signal(Element button, string lengths)
     {
         foreach (char c in lengths) {
-            EngineHost.SetMouse(SceneBuilder.screenPoint(button));
-            EngineHost.SetMouseButton(0, true);
-            EngineHost.Frame();
-            Play.wait(c == 'S' ? 0.2f : 1f);
-            EngineHost.SetMouseButton(0, false);
-            EngineHost.Frame();
+            Play.hold(button, c == 'S' ? 0.2f : 1f);
             Play.wait(0.3f);
         }
         Play.wait(3f);
@@ -38,17 +26,14 @@ public class Level15Tests
     static void place(int pie, Element target)
     {
         int slot = Array.FindIndex(CameraControls.inventory, i => i != null && i.itemId == pie);
-        Play.tapAt(InGameUI.slots[slot].transform.position);
-        Play.tap(target);
+        Play.use(slot, target);
         Play.wait(0.3f);
     }
 
+    /// <summary>Takes the note: its bit is set in the level's collected mask.</summary>
     static void note(Element note, int bit)
     {
-        Play.tap(note);
-        Play.wait(1.5f);
-        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
-        Play.wait(1f);
+        Play.takeNote(note);
         Assert.Equal(bit, PlayerSave.current.notesCollected[14] & bit);
     }
 
@@ -69,23 +54,23 @@ public class Level15Tests
         Play.wait(1.5f);
         note(L.note2, 2);
 
-        solve("GetPie4", () => Play.tap(L.item_pie4));
+        Play.solve("GetPie4", () => Play.tap(L.item_pie4));
         // The way right is shut until the first signal moves its blocker.
         Play.tap(L.right);
         Play.wait(1.5f);
         Assert.Equal(L.camMain, Play.view.reference);
-        solve("SolveSimon1", () => signal(L.button1, "SSSL"));
+        Play.solve("SolveSimon1", () => signal(L.button1, "SSSL"));
         go(L.right);
         Assert.Equal(L.camDeviceB, Play.view.reference);
-        solve("GetPie3", () => Play.tap(L.item_pie3));
-        solve("SolveSimon2", () => signal(L.button2, "SSLS"));
+        Play.solve("GetPie3", () => Play.tap(L.item_pie3));
+        Play.solve("SolveSimon2", () => signal(L.button2, "SSLS"));
         go(L.backRight);
-        solve("GetPie1", () => Play.tap(L.item_pie1));
-        solve("SolveSimon3", () => signal(L.button3, "SLSSL"));
+        Play.solve("GetPie1", () => Play.tap(L.item_pie1));
+        Play.solve("SolveSimon3", () => signal(L.button3, "SLSSL"));
         go(L.backLeft);
-        solve("GetPie2", () => Play.tap(L.item_pie2));
-        solve("SolveSimon4", () => signal(L.button4, "SLSSLS"));
-        solve("GetPie5", () => Play.tap(L.item_pie5));
+        Play.solve("GetPie2", () => Play.tap(L.item_pie2));
+        Play.solve("SolveSimon4", () => signal(L.button4, "SLSSLS"));
+        Play.solve("GetPie5", () => Play.tap(L.item_pie5));
 
         // The secret order opens the flap over note 3, but not the door.
         go(L.front);
@@ -96,7 +81,7 @@ public class Level15Tests
         Assert.False(LevelBase.wasStamped(L.closed1));
         Assert.Contains("OpenClosed", LevelBase.openQuests);
         note(L.note3, 4);
-        solve("OpenClosed", () => {
+        Play.solve("OpenClosed", () => {
             foreach (Element c in L.cList) Play.tap(c);
             int[] real = { 4, 2, 5, 3, 1 };
             for (int i = 0; i < 5; i++) place(real[i], L.cList[i]);
@@ -107,19 +92,19 @@ public class Level15Tests
         go(L.down1);
         go(L.down2);
         go(L.board1);
-        solve("SolveBoard1", () => board(0, 3, 1, 2));
-        solve("SolveBoard2", () => { go(L.board2); board(3, 1, 4, 2, 3); });
-        solve("SolveBoard3", () => { go(L.board3); board(7, 1, 3, 2); });
-        solve("SolveBoard4", () => { go(L.board4); board(10, 2, 1, 4, 3); });
-        solve("SolveBoard5", () => { go(L.board5); board(14, 1, 2, 4, 3); });
+        Play.solve("SolveBoard1", () => board(0, 3, 1, 2));
+        Play.solve("SolveBoard2", () => { go(L.board2); board(3, 1, 4, 2, 3); });
+        Play.solve("SolveBoard3", () => { go(L.board3); board(7, 1, 3, 2); });
+        Play.solve("SolveBoard4", () => { go(L.board4); board(10, 2, 1, 4, 3); });
+        Play.solve("SolveBoard5", () => { go(L.board5); board(14, 1, 2, 4, 3); });
 
-        solve("SolveLight", () => {
+        Play.solve("SolveLight", () => {
             go(L.laserPuzzle);
             foreach (Element b in new[] { 2, 4, 6, 8 }.Select(i => L.bList[i])) Play.drag(b, new Vector2(-200f, 0f), 1);
             Play.wait(2.5f);
         });
-        solve("GetKey", () => Play.tap(L.item_chestKeyPickup));
-        solve("UseKey", () => {
+        Play.solve("GetKey", () => Play.tap(L.item_chestKeyPickup));
+        Play.solve("UseKey", () => {
             go(L.chestZoom);
             Assert.Equal(L.camChest, Play.view.reference);
             place(0, L.placeKey);
@@ -129,5 +114,21 @@ public class Level15Tests
         Play.tap(L.portal);
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[14]);
+    }
+
+    [Fact]
+    public void ASignalIsJudgedOnItsLastPressesOnly()
+    {
+        Play.start(15);
+        // A press of 8 s or more fits no window: the blocker stays.
+        signal(L.button1, "SSS");
+        Play.hold(L.button1, 8.2f);
+        Play.wait(3f);
+        Assert.False(LevelBase.wasStamped(L.blockerB));
+        Assert.Contains("SolveSimon1", LevelBase.openQuests);
+        // The presses before the last four don't count.
+        signal(L.button1, "LSSSL");
+        Assert.True(LevelBase.wasStamped(L.blockerB));
+        Assert.DoesNotContain("SolveSimon1", LevelBase.openQuests);
     }
 }

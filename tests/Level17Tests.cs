@@ -9,21 +9,12 @@ using L = LevelBase17;
 /// </summary>
 public class Level17Tests
 {
-    static void solve(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
     static void go(Element place) { Play.tap(place); Play.wait(1.5f); }
 
+    /// <summary>Takes the note: its bit is set in the level's collected mask.</summary>
     static void note(Element note, int bit)
     {
-        Play.tap(note);
-        Play.wait(1.5f);
-        SceneBuilder.canvas.GetComponent<InGameUI>().noteClose();
-        Play.wait(1f);
+        Play.takeNote(note);
         Assert.Equal(bit, PlayerSave.current.notesCollected[16] & bit);
     }
 
@@ -62,18 +53,18 @@ public class Level17Tests
         Play.wait(1.5f);
         note(L.note2, 2);
 
-        solve("SolveKnight1", () => { go(L.chessPuzzle1Zoom); knight(1, 4, 7, 14, 3, 6, 13, 2, 9, 18, 9, 12, 19); });
-        solve("SolveKnight4", () => { go(L.chessPuzzle2Zoom); knight(4, 11, 2, 13, 4, 7, 18, 9, 12, 3); });
-        solve("SolveKnight3", () => { go(L.frontStepsZoom); go(L.chessPuzzle3Zoom); knight(3, 19, 10, 19, 12, 1, 12, 19, 10, 13, 2, 11, 2, 13, 4, 7, 14, 7, 4, 13, 2, 9); });
-        solve("SolveKnight2", () => { go(L.chessPuzzle4Zoom); knight(2, 1, 12, 3, 12, 9, 18, 7, 16, 7, 18, 11, 8, 5, 8, 11, 2, 13); });
+        Play.solve("SolveKnight1", () => { go(L.chessPuzzle1Zoom); knight(1, 4, 7, 14, 3, 6, 13, 2, 9, 18, 9, 12, 19); });
+        Play.solve("SolveKnight4", () => { go(L.chessPuzzle2Zoom); knight(4, 11, 2, 13, 4, 7, 18, 9, 12, 3); });
+        Play.solve("SolveKnight3", () => { go(L.frontStepsZoom); go(L.chessPuzzle3Zoom); knight(3, 19, 10, 19, 12, 1, 12, 19, 10, 13, 2, 11, 2, 13, 4, 7, 14, 7, 4, 13, 2, 9); });
+        Play.solve("SolveKnight2", () => { go(L.chessPuzzle4Zoom); knight(2, 1, 12, 3, 12, 9, 18, 7, 16, 7, 18, 11, 8, 5, 8, 11, 2, 13); });
         Play.wait(2f);
         go(L.templeEnterZoom);
         Assert.Equal(L.camTempleEnter, Play.view.reference);
 
-        solve("SolveTimer1", () => { go(L.puzzle1Zoom); timed(L.p1start, L.p1r1b1, L.p1r2b1, L.p1r3b1); });
-        solve("SolveTimer2", () => { go(L.puzzle2Zoom); timed(L.p2start, L.p2r1b1, L.p2r2b2); });
-        solve("SolveTime3", () => { go(L.puzzle3Zoom); timed(L.p3start, L.p3r1b3, L.p3r2b1, L.p3r3b1); });
-        solve("SolveTimer5", () => { go(L.puzzle5Zoom); timed(L.p5start, L.p5r1b3, L.p5r2b2, L.p5r3b2, L.p5r4b3); });
+        Play.solve("SolveTimer1", () => { go(L.puzzle1Zoom); timed(L.p1start, L.p1r1b1, L.p1r2b1, L.p1r3b1); });
+        Play.solve("SolveTimer2", () => { go(L.puzzle2Zoom); timed(L.p2start, L.p2r1b1, L.p2r2b2); });
+        Play.solve("SolveTime3", () => { go(L.puzzle3Zoom); timed(L.p3start, L.p3r1b3, L.p3r2b1, L.p3r3b1); });
+        Play.solve("SolveTimer5", () => { go(L.puzzle5Zoom); timed(L.p5start, L.p5r1b3, L.p5r2b2, L.p5r3b2, L.p5r4b3); });
 
         go(L.buttonsZoom);
         // A button out of order presses them all and the doors stay shut.
@@ -81,7 +72,7 @@ public class Level17Tests
         Play.wait(1f);
         Assert.False(LevelBase.wasStamped(L.door2Left));
         Assert.Contains("SolveSequence", LevelBase.openQuests);
-        solve("SolveSequence", () => {
+        Play.solve("SolveSequence", () => {
             foreach (Element b in new[] { L.seqb1, L.seqb2, L.seqb3, L.seqb4 }) Play.tap(b);
             Play.wait(3f);
         });
@@ -89,17 +80,17 @@ public class Level17Tests
         go(L.templeMidStartZoom);
         go(L.step1r1Area);
         go(L.step2r2Area);
-        solve("GetKey", () => Play.tap(L.item_chestKeyPickup));
+        Play.solve("GetKey", () => Play.tap(L.item_chestKeyPickup));
         go(L.step3r1Area);
         go(L.step4r3Area);
-        solve("CrossTheBridge", () => go(L.templeEnter2Zoom));
-        solve("SolveRLasers", () => {
+        Play.solve("CrossTheBridge", () => go(L.templeEnter2Zoom));
+        Play.solve("SolveRLasers", () => {
             go(L.laserRightZoom);
             turn(L.r1, 0f);
             turn(L.r2, 0f);
             Play.wait(3f);
         });
-        solve("SolveBLasers", () => {
+        Play.solve("SolveBLasers", () => {
             go(L.laserLeftZoom);
             // Beam 3 kept on its miss for 10 s opens the flap over note 3.
             turn(L.b1, 0f);
@@ -112,16 +103,40 @@ public class Level17Tests
             Play.wait(3f);
         });
         Play.wait(4f);
-        solve("UseKey", () => {
+        Play.solve("UseKey", () => {
             go(L.laserMidZoom);
             go(L.endLastRoomZoom);
             Assert.Equal(L.camEnd, Play.view.reference);
-            Play.tapAt(InGameUI.slots[0].transform.position);
-            Play.tap(L.placeKey);
+            Play.use(0, L.placeKey);
         });
         Assert.Empty(LevelBase.openQuests);
         Play.tap(L.portal);
         Assert.True(CameraControls.levelEndTimestamp > 0f);
         Assert.Equal(1, PlayerSave.current.levelFinished[16]);
+    }
+
+    [Fact]
+    public void ABoardOrRowTakesNoMovesUntilOpenAndARowFailsOnAWrongButton()
+    {
+        Play.start(17);
+        // The second board's lid opens with the first board: its knight stays put.
+        go(L.chessPuzzle4Zoom);
+        Play.tap(L.k2Glow1);
+        Assert.True(L.k2o8.visible);
+        Assert.False(L.k2o1.visible);
+        // The hard row's lid opens with rows 1 and 2: its handle doesn't start it.
+        go(L.templeEnterZoom);
+        go(L.puzzle3Zoom);
+        timed(L.p3start, L.p3r1b3, L.p3r2b1, L.p3r3b1);
+        Assert.False(LevelBase.wasStamped(L.p3r1b3));
+        Assert.Contains("SolveTime3", LevelBase.openQuests);
+        // A wrong button in a row fails the run: the pressed buttons lift and the handle can be pulled again.
+        go(L.puzzle2Zoom);
+        timed(L.p2start, L.p2r1b1, L.p2r2b1);
+        Assert.Contains("SolveTimer2", LevelBase.openQuests);
+        Assert.True(L.p2start.usable);
+        Assert.Equal(0f, L.p2r2b1.current);
+        timed(L.p2start, L.p2r1b1, L.p2r2b2);
+        Assert.DoesNotContain("SolveTimer2", LevelBase.openQuests);
     }
 }
