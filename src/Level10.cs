@@ -237,7 +237,7 @@ public class Level10 : LevelBase10 {
 			if (puller1.focused) LevelBase.stateOffset(puller1, CameraControls.difference.y, end);
 			if (puller2.focused) LevelBase.stateOffset(puller2, CameraControls.difference.y, end);
 			if (button.focused) {
-				// The press itself is timed from the first Down event while focused. Only DragEnd
+				// The press itself is timed from the first Drag event while focused. Only DragEnd
 				// commits a duration.
 				LevelBase.stateOffset(button, Time.deltaTime * 4, true);
 				if (signal1 == -1) signal1 = Time.time;

@@ -205,7 +205,7 @@ public class Level15 : LevelBase15 {
 				
 				LevelBase.stateOffset(button, Time.deltaTime * 4, true);
 
-				// The start is only captured once per press. Repeated Down events while held keep
+				// The start is only captured once per press. Repeated Drag events while held keep
 				// the original time.
 				if (signal == -1f)
 					signal = Time.time;
