@@ -237,7 +237,7 @@ public class Level12 : LevelBase12 {
 		//set the corresponding state
 		//(constantly poll state to move other elements with this one)
 		if(type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
-			// A drag end counts as a flick, so the element keeps moving. A click moves it only by
+			// A drag end counts as a flick, so the element keeps moving. A drag moves it only by
 			// the drag difference.
 			bool flick = (type == InteractionEventType.DragEnd);
 			// The elevator lever works only once the lift activator is almost fully pushed.
