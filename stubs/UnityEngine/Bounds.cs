@@ -15,6 +15,17 @@ namespace UnityEngine
             m_Extents = size * 0.5F;
         }
 
+        /// <summary>The box around this box's eight corners carried through a matrix.</summary>
+        internal Bounds transformed(Matrix4x4 matrix)
+        {
+            Bounds b = new Bounds(matrix.MultiplyPoint3x4(m_Center), Vector3.zero);
+            for (int i = 0; i < 8; i++) {
+                Vector3 corner = m_Center + Vector3.Scale(m_Extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
+                b.Encapsulate(matrix.MultiplyPoint3x4(corner));
+            }
+            return b;
+        }
+
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2.0F; } set { m_Extents = value * 0.5F; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }

@@ -37,15 +37,7 @@ namespace UnityEngine
         public Vector3 size = Vector3.one;
 
         public override Bounds bounds {
-            get {
-                Matrix4x4 m = transform.localToWorldMatrix;
-                Bounds b = new Bounds(m.MultiplyPoint3x4(center), Vector3.zero);
-                for (int i = 0; i < 8; i++) {
-                    Vector3 corner = center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-                    b.Encapsulate(m.MultiplyPoint3x4(corner));
-                }
-                return b;
-            }
+            get { return new Bounds(center, size).transformed(transform.localToWorldMatrix); }
         }
 
         internal override float cast(Ray ray, float radius)

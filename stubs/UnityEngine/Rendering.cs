@@ -165,14 +165,7 @@ namespace UnityEngine
         public Bounds bounds {
             get {
                 Mesh m = GetComponent<MeshFilter>()?.sharedMesh;
-                Bounds local = m == null ? new Bounds() : m.bounds;
-                Matrix4x4 toWorld = transform.localToWorldMatrix;
-                Bounds b = new Bounds(toWorld.MultiplyPoint3x4(local.center), Vector3.zero);
-                for (int i = 0; i < 8; i++) {
-                    Vector3 corner = local.center + Vector3.Scale(local.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-                    b.Encapsulate(toWorld.MultiplyPoint3x4(corner));
-                }
-                return b;
+                return (m == null ? new Bounds() : m.bounds).transformed(transform.localToWorldMatrix);
             }
         }
 
