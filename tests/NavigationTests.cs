@@ -64,6 +64,30 @@ public class NavigationTests
         Assert.Equal(axisY, Play.view.axisY, 0);
     }
 
+    /// <summary>Level 13's LookX180 and LookY180 views, reached by their zoom taps, clamp at 90 degrees each way.</summary>
+    [Fact]
+    public void HalfTurnViewsClampAtNinetyEachWay()
+    {
+        Random.InitState(13);
+        Play.start(13);
+        Play.tap(LevelBase13.downMiddleZoom);
+        Play.wait(2f);
+        Assert.Equal("camDownMiddle", Play.view.reference.name);
+        Play.dragEmpty(new Vector2(-300f, 0f));
+        Assert.Equal(90f, Play.view.axisX, 0);
+        Play.dragEmpty(new Vector2(600f, 0f));
+        Assert.Equal(-90f, Play.view.axisX, 0);
+
+        Play.back();
+        Play.tap(LevelBase13.rotPuzzleZoom);
+        Play.wait(2f);
+        Assert.Equal("camRotPuzzle", Play.view.reference.name);
+        Play.dragEmpty(new Vector2(0f, -300f));
+        Assert.Equal(90f, Play.view.axisY, 0);
+        Play.dragEmpty(new Vector2(0f, 600f));
+        Assert.Equal(-90f, Play.view.axisY, 0);
+    }
+
     [Fact]
     public void CraneTurnsWithinItsLimitsAndTheViewFollowsIt()
     {
