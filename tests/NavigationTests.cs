@@ -54,6 +54,7 @@ public class NavigationTests
     [InlineData(8, -300f, 0f, 25f, 0f)]     // LookX50
     [InlineData(14, -300f, 0f, 100f, 0f)]   // LookX200
     [InlineData(11, 100f, 0f, 298f, 0f)]  // LookX360 wraps
+    [InlineData(102, 100f, 0f, 298f, 0f)] // the auto-camera view is LookX360
     [InlineData(12, 0f, -300f, 0f, 40f)]    // LookYP40
     [InlineData(12, 0f, 300f, 0f, 0f)]
     public void DragTurnsTheViewWithinItsType(int level, float dx, float dy, float axisX, float axisY)
