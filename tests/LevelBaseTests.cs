@@ -63,6 +63,22 @@ public class LevelBaseTests
     }
 
     [Fact]
+    public void TheHighlightIsTheStateTimesAnimateMaterialToAndZeroLeavesTheMaterialAlone()
+    {
+        Element e = element();
+        e.gameObject = new GameObject("lamp");
+        MeshRenderer renderer = e.gameObject.AddComponent<MeshRenderer>();
+        LevelBase.stateSet(e, 0.5f, true);
+        e.animateMaterialTo = -1f;
+        LevelBase.stateAnimate01(e, true);
+        Assert.Equal(-0.5f, renderer.material.GetFloat("_Highlight"));
+        LevelBase.stateSet(e, 0.8f, true);
+        e.animateMaterialTo = 0f;
+        LevelBase.stateAnimate01(e, true);
+        Assert.Equal(-0.5f, renderer.material.GetFloat("_Highlight"));
+    }
+
+    [Fact]
     public void RepeatModesAndBoundsKeepTheStateWhileOffsetReturnsTheRawValue()
     {
         Element clamp = element();

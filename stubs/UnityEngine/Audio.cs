@@ -15,15 +15,9 @@ namespace UnityEngine
     {
         public float length { get; private set; }
 
-        public int frequency { get; private set; }
-
-        public int channels { get; private set; }
-
         /// <summary>A clip from a PCM WAV file: its length is the data size over the byte rate.</summary>
         internal static AudioClip fromWav(string name, byte[] wav)
         {
-            int channels = BitConverter.ToInt16(wav, 22);
-            int frequency = BitConverter.ToInt32(wav, 24);
             int byteRate = BitConverter.ToInt32(wav, 28);
             int position = 12;
             int dataSize = 0;
@@ -36,7 +30,7 @@ namespace UnityEngine
                 }
                 position += 8 + size + (size & 1);
             }
-            return new AudioClip { name = name, channels = channels, frequency = frequency, length = (float)dataSize / byteRate };
+            return new AudioClip { name = name, length = (float)dataSize / byteRate };
         }
     }
 

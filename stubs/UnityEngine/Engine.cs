@@ -103,7 +103,6 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             Input.beginFrame();
             List<MonoBehaviour> behaviours = activeBehaviours();
             foreach (MonoBehaviour b in behaviours) {
@@ -156,7 +155,6 @@ namespace UnityEngine
             Resources.cache.Clear();
             Time.time = 0f;
             Time.deltaTime = 0f;
-            Time.frameCount = 0;
             Input.reset();
             EventSystems.EventSystem.current = null;
         }
@@ -182,7 +180,6 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
     }
 
     public enum KeyCode { None = 0, Escape = 27 }

@@ -25,13 +25,6 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, true) { }
 
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type type in components) {
-                AddComponent(type);
-            }
-        }
-
         /// <summary>An object of the scene, or (not in the scene) an asset such as a loaded prefab.</summary>
         internal GameObject(string name, bool inScene)
         {
@@ -140,8 +133,6 @@ namespace UnityEngine
         {
             return Engine.allObjects.FirstOrDefault(o => o.tag == tag && o.activeInHierarchy);
         }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
 
         internal void setTransform(Transform t) { transformValue = t; }
 

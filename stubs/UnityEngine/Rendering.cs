@@ -37,15 +37,11 @@ namespace UnityEngine
             colors = new Dictionary<string, Color>(source.colors);
         }
 
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
 
         public float GetFloat(string propertyName) { return floats.TryGetValue(propertyName, out float v) ? v : 0f; }
 
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-
-        public Color GetColor(string propertyName) { return colors.TryGetValue(propertyName, out Color c) ? c : Color.white; }
     }
 
     public class Mesh : Object
@@ -199,7 +195,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main {

@@ -68,8 +68,6 @@ namespace UnityEngine.SceneManagement
     {
         public string name;
 
-        public bool isLoaded { get { return IsValid(); } }
-
         public bool IsValid() { return name != null && SceneManager.loaded.Contains(name); }
     }
 

@@ -53,7 +53,7 @@ namespace UnityEngine.UI
         public Color color = Color.white;
         public bool raycastTarget = true;
 
-        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        internal RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public class Image : Graphic
