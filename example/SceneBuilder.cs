@@ -298,12 +298,13 @@ public static class SceneBuilder
         inGameUI.hintsBuyScreen = ui("uiHintsBuy", canvas, w / 2f, h / 2f, w, h, false);
         inGameUI.discount25 = ui("uiDiscount25", inGameUI.hintsBuyScreen, w / 2f, h / 2f, 200f, 100f);
         inGameUI.discount40 = ui("uiDiscount40", inGameUI.hintsBuyScreen, w / 2f, h / 3f, 200f, 100f);
-        // The buy buttons' texts, each with its product's price once the store knows it.
+        // The buy buttons' texts, each with the price of its product (named by the id's last part, as
+        // Products matches the store's answers) once the store knows it.
         string[] products = { "CoinsSmall", "coins_small", "CoinsBig", "coins_big", "AllLevels", "all_levels" };
         for (int i = 0; i < products.Length; i += 2) {
             SyncPrice price = text("uiPrice" + products[i], inGameUI.hintsBuyScreen, w / 2f, h / 4f).gameObject.AddComponent<SyncPrice>();
             price.baseText = "%buy" + products[i] + "%";
-            price.product = "com.draledor.faraway." + products[i + 1];
+            price.product = products[i + 1];
         }
         inGameUI.hintsRewatchScreen = ui("uiHintsRewatch", canvas, w / 2f, h / 2f, w, h, false);
         inGameUI.hintsWatchAllLevels = ui("uiHintsAllLevels", canvas, w / 2f, h / 2f, w, h, false);

@@ -278,7 +278,7 @@ public class InGameUITests : IDisposable
         Text price = ui.hintsBuyScreen.transform.Find("uiPriceCoinsSmall").GetComponent<Text>();
         EngineHost.Frame();
         Assert.Equal(string.Empty, price.text ?? string.Empty);
-        AppStore.SetPrice("com.draledor.faraway.coins_small", "1,99 €");
+        AppStore.SetPrice("coins_small", "1,99 €");
         EngineHost.Frame();
         Assert.Equal("5 coins\nfor hints (1,99 €)", price.text);
     }
