@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 using L = LevelBase10;
@@ -15,21 +14,6 @@ public class Level10Tests
         foreach (char c in code) { Play.hold(button, c == 'S' ? 0.2f : 1f); Play.wait(0.3f); }
     }
 
-    /// <summary>The note is collected (its bit in the level's mask) and the game plays on.</summary>
-    static void note(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[9] & bit);
-        Assert.False(InGameUI.note.gameObject.activeSelf);
-    }
-
-    static void solve(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
     static void go(Element zoom, Element camera)
     {
         Play.tap(zoom);
@@ -43,28 +27,28 @@ public class Level10Tests
     public void LevelTenPlaysToItsPortal()
     {
         Play.start(10);
-        note(L.note1, 1);
-        note(L.note2, 2);
+        Play.takeNote(L.note1, 1);
+        Play.takeNote(L.note2, 2);
         go(L.step1, L.camStep1);
         go(L.step2, L.camStep2);
         go(L.sim1, L.camSimon1);
-        solve("OpenRightDoor1", () => signal(L.button, "SLSS"));
+        Play.solve("OpenRightDoor1", () => signal(L.button, "SLSS"));
         Play.wait(1.5f);
         go(L.stepRight1, L.camRight1);
         go(L.sim3, L.camSimon3);
-        solve("OpenRightDoor2", () => signal(L.button3, "SSLS"));
+        Play.solve("OpenRightDoor2", () => signal(L.button3, "SSLS"));
         Play.wait(1.5f);
         go(L.stepRight2, L.camRight2);
-        solve("GetPlank", () => Play.tap(L.item_plank));
-        solve("GetScrew", () => Play.tap(L.item_conductor));
-        solve("UseScrew", () => use(1, L.placeConductor));
+        Play.solve("GetPlank", () => Play.tap(L.item_plank));
+        Play.solve("GetScrew", () => Play.tap(L.item_conductor));
+        Play.solve("UseScrew", () => use(1, L.placeConductor));
         Play.wait(2f);
         go(L.stepRight3, L.camRight3);
         go(L.sim2, L.camSimon2);
-        solve("OpenPoleAndPlankDoor", () => signal(L.button2, "SLLS"));
+        Play.solve("OpenPoleAndPlankDoor", () => signal(L.button2, "SLLS"));
         Play.wait(1.5f);
         go(L.stepRight4, L.camRamp);
-        solve("GetPole", () => {
+        Play.solve("GetPole", () => {
             // The receiver raised, the beam bounces off the closed gate and the clamps let the pole fall.
             Play.drag(L.receiver, new Vector2(0f, 200f));
             Play.wait(4f);
@@ -75,25 +59,23 @@ public class Level10Tests
         use(0, L.placePole);
         Assert.False(L.plankPlaced.visible);
         Assert.Contains("UsePlank", LevelBase.openQuests);
-        solve("UsePole", () => use(1, L.placePole));
-        solve("UsePlank", () => use(0, L.placePole));
+        Play.solve("UsePole", () => use(1, L.placePole));
+        Play.solve("UsePlank", () => use(0, L.placePole));
         Play.tap(L.plankPlaced);
         Play.wait(1.5f);
         go(L.sim2, L.camSimon2);
-        solve("OpenKeyDoor", () => signal(L.button2, "LSSSL"));
+        Play.solve("OpenKeyDoor", () => signal(L.button2, "LSSSL"));
         Play.wait(1.5f);
         go(L.stepRight5, L.camBack2);
-        solve("GetKey", () => Play.tap(L.item_chestKeyFloor));
-        solve("UseKey", () => use(0, L.placeKey));
+        Play.solve("GetKey", () => Play.tap(L.item_chestKeyFloor));
+        Play.solve("UseKey", () => use(0, L.placeKey));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
         // The fourth button comes up with the key in place; its signal opens the flap over note3.
         signal(L.button4, "LLSSSLL");
         Play.wait(3.5f);
-        note(L.note3, 4);
-        Play.tap(L.portal);
-        Play.wait(0.5f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[9]);
+        Play.takeNote(L.note3, 4);
+        Play.finish(L.portal);
     }
 
     /// <summary>

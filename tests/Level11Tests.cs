@@ -21,21 +21,14 @@ public class Level11Tests
         Assert.Equal(goal, element.current, 3);
     }
 
-    /// <summary>Takes a note; its bit is then set in the save.</summary>
-    static void takeNote(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.NotEqual(0, PlayerSave.current.notesCollected[10] & bit);
-    }
-
     [Fact]
     public void PlaysToThePortal()
     {
         // Seeded, so the pillars never start on door 3's second pose.
         UnityEngine.Random.InitState(11);
         Play.start(11);
-        takeNote(L.note1, 1);
-        takeNote(L.note2, 2);
+        Play.takeNote(L.note1, 1);
+        Play.takeNote(L.note2, 2);
         // The third note is locked until the secret floor opens.
         Play.tap(L.note3);
         Play.wait(1f);
@@ -75,7 +68,7 @@ public class Level11Tests
         }
         Assert.True(LevelBase.wasStamped(L.flap));
         Play.wait(2.5f);
-        takeNote(L.note3, 4);
+        Play.takeNote(L.note3, 4);
 
         // The laser case is dragged up in a view that gives drags to elements.
         Play.tap(L.buildingOneZoom);
@@ -102,9 +95,7 @@ public class Level11Tests
         Play.solve("UseKey", () => Play.use(0, L.placeKey));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[10]);
+        Play.finish(L.portal);
     }
 
     /// <summary>Door 3 also opens on one pose of its segments other than all at rest.</summary>

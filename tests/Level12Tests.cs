@@ -18,12 +18,6 @@ public class Level12Tests
         Play.use(Array.FindIndex(CameraControls.inventory, item => item != null && item.itemId == itemId), target);
     }
 
-    static void takeNote(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.NotEqual(0, PlayerSave.current.notesCollected[11] & bit);
-    }
-
     [Fact]
     public void PlaysToThePortal()
     {
@@ -31,7 +25,7 @@ public class Level12Tests
         Play.start(12);
         Play.tap(L.note2Rock);
         Play.wait(1.2f);
-        takeNote(L.note2, 2);
+        Play.takeNote(L.note2, 2);
 
         Play.solve("GetSymbol4", () => Play.tap(L.item_symbol4));
         // The ring stays put until the ground puzzle lifts p4.
@@ -149,7 +143,7 @@ public class Level12Tests
             Play.wait(1.5f);
             Play.tap(L.item_portalKey);
         });
-        takeNote(L.note1, 1);
+        Play.takeNote(L.note1, 1);
 
         // p1, the left and the top panels all up open the flap and free the third note.
         Play.drag(L.p1, new Vector2(0f, 100f));
@@ -157,13 +151,11 @@ public class Level12Tests
         Play.drag(L.topP, new Vector2(0f, 100f));
         Assert.True(LevelBase.wasStamped(L.flap));
         Play.wait(3.5f);
-        takeNote(L.note3, 4);
+        Play.takeNote(L.note3, 4);
 
         Play.solve("UseKey", () => use(key, L.portalPlacement));
         Assert.Empty(LevelBase.openQuests);
         Play.wait(1f);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[11]);
+        Play.finish(L.portal);
     }
 }

@@ -36,19 +36,13 @@ public class Level13Tests
         return Enumerable.Range(1, 20).Select(i => (Element)typeof(L).GetField("k" + board + "o" + i + "Glow")?.GetValue(null)).ToArray();
     }
 
-    static void takeNote(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[12] & bit);
-    }
-
     [Fact]
     public void PlaysToThePortal()
     {
         Random.InitState(13);
         Play.start(13);
-        takeNote(L.note1, 1);
-        takeNote(L.note2, 2);
+        Play.takeNote(L.note1, 1);
+        Play.takeNote(L.note2, 2);
 
         Play.solve("OpenFirstDoor", () => {
             taps(L.frontDoorZoom);
@@ -85,7 +79,7 @@ public class Level13Tests
         // The levers' secret order opens the flap over note 3.
         taps(L.l2Down, L.l2Up, L.l3Down, L.l3Up, L.l1Up, L.l1Down);
         Play.wait(3f);
-        takeNote(L.note3, 4);
+        Play.takeNote(L.note3, 4);
 
         Play.solve("SolvePillars", () => {
             taps(L.b2, L.l2Down, L.b2, L.l2Down, L.b2, L.b2, L.l2Up, L.l2Up);
@@ -118,9 +112,7 @@ public class Level13Tests
             Play.use(1, L.placeKey);
         });
         Assert.Empty(LevelBase.openQuests);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[12]);
+        Play.finish(L.portal);
     }
 
     [Fact]

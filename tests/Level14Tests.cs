@@ -25,13 +25,6 @@ public class Level14Tests
         Play.wait(1.2f);
     }
 
-    /// <summary>Takes the note (its bit in the level's collected mask is set) and closes it.</summary>
-    static void takeNote(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[13] & bit);
-    }
-
     static void go(Element place)
     {
         Play.tap(place);
@@ -43,8 +36,8 @@ public class Level14Tests
     {
         Random.InitState(14);
         Play.start(14);
-        takeNote(L.note1, 1);
-        takeNote(L.note2, 2);
+        Play.takeNote(L.note1, 1);
+        Play.takeNote(L.note2, 2);
 
         Play.solve("GetPickaxe", () => Play.tap(L.item_pick));
         Assert.NotNull(CameraControls.inventory[0]);
@@ -62,7 +55,7 @@ public class Level14Tests
         // The secret pattern opens the flap over note 3.
         taps(L.k1b2, L.k2b1, L.k2b2, L.k2b3, L.k2b4, L.k3b1, L.k4b1, L.k4b3);
         Play.wait(3.5f);
-        takeNote(L.note3, 4);
+        Play.takeNote(L.note3, 4);
 
         Play.solve("OpenLid1", () => {
             Play.use(0, L.downCrackedWall);
@@ -107,9 +100,7 @@ public class Level14Tests
         float machine = L.machine1s1.current;
         Play.wait(0.5f);
         Assert.NotEqual(machine, L.machine1s1.current);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[13]);
+        Play.finish(L.portal);
     }
 
     [Fact]

@@ -30,13 +30,6 @@ public class Level15Tests
         Play.wait(0.3f);
     }
 
-    /// <summary>Takes the note: its bit is set in the level's collected mask.</summary>
-    static void note(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[14] & bit);
-    }
-
     /// <summary>Places the pies on the board's pans in order, waits out its action camera and takes them back.</summary>
     static void board(int first, params int[] pies)
     {
@@ -49,10 +42,10 @@ public class Level15Tests
     public void LevelFifteenPlaysToItsPortal()
     {
         Play.start(15);
-        note(L.note1, 1);
+        Play.takeNote(L.note1, 1);
         Play.tap(L.noteRock);
         Play.wait(1.5f);
-        note(L.note2, 2);
+        Play.takeNote(L.note2, 2);
 
         Play.solve("GetPie4", () => Play.tap(L.item_pie4));
         // The way right is shut until the first signal moves its blocker.
@@ -80,7 +73,7 @@ public class Level15Tests
         Play.wait(3.5f);
         Assert.False(LevelBase.wasStamped(L.closed1));
         Assert.Contains("OpenClosed", LevelBase.openQuests);
-        note(L.note3, 4);
+        Play.takeNote(L.note3, 4);
         Play.solve("OpenClosed", () => {
             foreach (Element c in L.cList) Play.tap(c);
             int[] real = { 4, 2, 5, 3, 1 };
@@ -111,9 +104,7 @@ public class Level15Tests
             Play.wait(2.5f);
         });
         Assert.Empty(LevelBase.openQuests);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[14]);
+        Play.finish(L.portal);
     }
 
     [Fact]

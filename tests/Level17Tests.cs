@@ -11,13 +11,6 @@ public class Level17Tests
 {
     static void go(Element place) { Play.tap(place); Play.wait(1.5f); }
 
-    /// <summary>Takes the note: its bit is set in the level's collected mask.</summary>
-    static void note(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[16] & bit);
-    }
-
     /// <summary>Moves the knight of board k through the glowing cells (a knight's move each) and waits out the action camera.</summary>
     static void knight(int k, params int[] cells)
     {
@@ -48,10 +41,10 @@ public class Level17Tests
     public void LevelSeventeenPlaysToItsPortal()
     {
         Play.start(17);
-        note(L.note1, 1);
+        Play.takeNote(L.note1, 1);
         Play.tap(L.noteRock);
         Play.wait(1.5f);
-        note(L.note2, 2);
+        Play.takeNote(L.note2, 2);
 
         Play.solve("SolveKnight1", () => { go(L.chessPuzzle1Zoom); knight(1, 4, 7, 14, 3, 6, 13, 2, 9, 18, 9, 12, 19); });
         Play.solve("SolveKnight4", () => { go(L.chessPuzzle2Zoom); knight(4, 11, 2, 13, 4, 7, 18, 9, 12, 3); });
@@ -96,7 +89,7 @@ public class Level17Tests
             turn(L.b1, 0f);
             turn(L.b2, 0.25f);
             Play.wait(14f);
-            note(L.note3, 4);
+            Play.takeNote(L.note3, 4);
             turn(L.b2, 0f);
             turn(L.b3, 0f);
             turn(L.b4, 0f);
@@ -110,9 +103,7 @@ public class Level17Tests
             Play.use(0, L.placeKey);
         });
         Assert.Empty(LevelBase.openQuests);
-        Play.tap(L.portal);
-        Assert.True(CameraControls.levelEndTimestamp > 0f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[16]);
+        Play.finish(L.portal);
     }
 
     [Fact]

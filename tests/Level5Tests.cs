@@ -106,9 +106,8 @@ public class Level5Tests
         Play.takeNote(L.note3);
         Assert.Equal(7, PlayerSave.current.notesCollected[4]);
 
-        Play.tap(L.portal);
+        Play.finish(L.portal);
         Play.wait(3f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[4]);
         Assert.Contains("MainMenu", EngineHost.LoadedScenes);
     }
 }

@@ -141,9 +141,8 @@ public class Level8Tests
         Play.wait(1f);
         Assert.Empty(LevelBase.openQuests);
 
-        Play.tap(L.portal);
+        Play.finish(L.portal);
         Play.wait(3f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[7]);
         Assert.Contains("MainMenu", EngineHost.LoadedScenes);
     }
 }

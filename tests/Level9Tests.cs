@@ -14,31 +14,13 @@ public class Level9Tests
         for (int i = 0; i < count; i++) { Play.tap(e); Play.wait(seconds); }
     }
 
-    /// <summary>The quest is the next hint; the moves solve it.</summary>
-    /// <summary>The note is collected (its bit in the level's mask) and the game plays on.</summary>
-    static void note(Element note, int bit)
-    {
-        Play.takeNote(note);
-        Assert.Equal(bit, PlayerSave.current.notesCollected[8] & bit);
-        Assert.False(InGameUI.note.gameObject.activeSelf);
-    }
-
-    static void solve(string quest, Action moves)
-    {
-        Assert.Equal(quest, LevelBase.openQuests[0]);
-        moves();
-        Assert.DoesNotContain(quest, LevelBase.openQuests);
-    }
-
-    static void useSlot0() { Play.tapAt(InGameUI.slots[0].transform.position); }
-
     [Fact]
     public void LevelNinePlaysToItsPortal()
     {
         Play.start(9);
-        note(L.note1, 1);
-        note(L.note2, 2);
-        solve("OpenBoxDoor", () => {
+        Play.takeNote(L.note1, 1);
+        Play.takeNote(L.note2, 2);
+        Play.solve("OpenBoxDoor", () => {
             Play.tap(L.boxPuzzleZoom);
             Play.wait(1f);
             Element[] rings = { L.rotationPuzzleOne, L.rotationPuzzleTwo, L.rotationPuzzleThree, L.rotationPuzzleFour, L.rotationPuzzleFive };
@@ -48,16 +30,16 @@ public class Level9Tests
         });
         Assert.True(LevelBase.wasStamped(L.boxPuzzleDoor));
 
-        solve("GetScrew", () => { Play.tap(L.boxPuzzleZoomInside); Play.wait(1f); Play.tap(L.item_doorKey); Play.wait(1f); });
+        Play.solve("GetScrew", () => { Play.tap(L.boxPuzzleZoomInside); Play.wait(1f); Play.tap(L.item_doorKey); Play.wait(1f); });
         // Without the screw in hand the key place is refused: the door stays shut.
         Play.tap(L.keyPlacement1);
         Play.wait(1f);
         Assert.False(LevelBase.wasStamped(L.doorWithKey));
         Assert.Contains("UseScrew", LevelBase.openQuests);
-        solve("UseScrew", () => { useSlot0(); Play.tap(L.keyPlacement1); Play.wait(1f); });
+        Play.solve("UseScrew", () => { Play.tapSlot(0); Play.tap(L.keyPlacement1); Play.wait(1f); });
         Assert.True(L.key.visible);
 
-        solve("OpenLeverDoor", () => {
+        Play.solve("OpenLeverDoor", () => {
             Play.tap(L.doorWithKeyZoom); Play.wait(1f);
             Play.tap(L.innerZoom); Play.wait(1f);
             Play.tap(L.secondDoorRotationHintZoom); Play.wait(1f);
@@ -68,16 +50,16 @@ public class Level9Tests
         Play.wait(4f);
 
         // Each button turns its monolith a quarter; the slot takes a stick at its target turn.
-        solve("SolveButton2", () => taps(L.button6, 2, 1.2f));
-        solve("SolveButton3", () => taps(L.button7, 3, 1.2f));
-        solve("SolveButton4", () => taps(L.button11, 2, 1.2f));
-        solve("SolveButton6", () => taps(L.button18, 3, 1.2f));
-        solve("SolveButton7", () => taps(L.button19, 1, 1.2f));
+        Play.solve("SolveButton2", () => taps(L.button6, 2, 1.2f));
+        Play.solve("SolveButton3", () => taps(L.button7, 3, 1.2f));
+        Play.solve("SolveButton4", () => taps(L.button11, 2, 1.2f));
+        Play.solve("SolveButton6", () => taps(L.button18, 3, 1.2f));
+        Play.solve("SolveButton7", () => taps(L.button19, 1, 1.2f));
 
-        solve("GetSticks", () => { Play.tap(L.item_Sticks); Play.wait(1f); });
-        solve("UseSticks", () => {
+        Play.solve("GetSticks", () => { Play.tap(L.item_Sticks); Play.wait(1f); });
+        Play.solve("UseSticks", () => {
             Play.tap(L.leftMonolithZoom); Play.wait(1f);
-            useSlot0();
+            Play.tapSlot(0);
             Element[] slots = { L.monolith6, L.monolith7, L.monolith11, L.monolithstatic14, L.monolith18, L.monolith19 };
             Element[] sticks = { L.placedStick6, L.placedStick7, L.placedStick11, L.placedStick14, L.placedStick18, L.placedStick19 };
             Element[] floors = { L.camFloor3, L.camFloor4, L.camFloor5, L.camFloor6, L.camFloor7, L.camMonolithTop };
@@ -90,31 +72,29 @@ public class Level9Tests
         });
         Assert.Null(CameraControls.inventory[0]);
 
-        solve("GetKey", () => { Play.tap(L.item_chestKeyPickup); Play.wait(1f); });
-        solve("SolveRings", () => {
+        Play.solve("GetKey", () => { Play.tap(L.item_chestKeyPickup); Play.wait(1f); });
+        Play.solve("SolveRings", () => {
             Play.tap(L.firstRotationPuzzleZoom); Play.wait(1f);
             Element[] rings = { L.firstPuzzleSmallRotation, L.firstPuzzleBigRotation, L.secondPuzzleSmallRotation, L.secondPuzzleBigRotation };
             // First the flap's turns (1/8, 3/8, 3/4, 1/4), which frees note3, then all four to 0.
             float[] flap = { 0.125f, 0.375f, 0.75f, 0.25f };
             for (int i = 0; i < 4; i++) taps(rings[i], (int)Math.Round(Mathf.Repeat(flap[i] - rings[i].current, 1f) * 8f), 0.4f);
             Play.wait(3.5f);
-            note(L.note3, 4);
+            Play.takeNote(L.note3, 4);
             foreach (Element ring in rings) taps(ring, (int)Math.Round((1f - ring.current) * 8f), 0.4f);
             Play.wait(4f);
         });
         Assert.True(L.chestZoom.usable);
 
-        solve("UseKey", () => {
+        Play.solve("UseKey", () => {
             Play.tap(L.stepsZoom); Play.wait(1f);
             Play.tap(L.chestZoom); Play.wait(1f);
-            useSlot0();
+            Play.tapSlot(0);
             Play.tap(L.placeKey); Play.wait(1f);
         });
         Assert.Empty(LevelBase.openQuests);
         Assert.True(L.portal.usable);
-        Play.tap(L.portal);
-        Play.wait(0.5f);
-        Assert.Equal(1, PlayerSave.current.levelFinished[8]);
+        Play.finish(L.portal);
     }
 
     /// <summary>A stick goes only into a slot turned right, and a monolith holding one no longer turns.</summary>
@@ -124,7 +104,7 @@ public class Level9Tests
         Play.start(9);
         Play.tap(L.item_Sticks);
         Play.wait(1f);
-        useSlot0();
+        Play.tapSlot(0);
         Play.tap(L.monolith6);
         Play.wait(1f);
         Assert.False(L.placedStick6.visible);

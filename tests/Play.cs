@@ -99,6 +99,22 @@ public static class Play
         wait(1f);
     }
 
+    /// <summary>Takes the note: its bit is then set in the level's collected mask and the panel is closed.</summary>
+    public static void takeNote(Element note, int bit)
+    {
+        takeNote(note);
+        Xunit.Assert.Equal(bit, PlayerSave.current.notesCollected[Menu.lastLevel - 1] & bit);
+        Xunit.Assert.False(InGameUI.note.gameObject.activeSelf);
+    }
+
+    /// <summary>Taps the portal: the level ends and is saved as finished.</summary>
+    public static void finish(Element portal)
+    {
+        tap(portal);
+        Xunit.Assert.True(CameraControls.levelEndTimestamp > 0f);
+        Xunit.Assert.Equal(1, PlayerSave.current.levelFinished[Menu.lastLevel - 1]);
+    }
+
     /// <summary>The view on top of the camera stack.</summary>
     public static CameraControls.EscapeCamera view { get { return CameraControls.cameraStack[CameraControls.cameraStack.Count - 1]; } }
 
