@@ -126,7 +126,7 @@ public static class Menu
                     }
                     break;
                 case AnimationKind.Color:
-                    Color color = new Color(Mathf.Lerp(animation.fromColor.r, animation.toColor.r, t), Mathf.Lerp(animation.fromColor.g, animation.toColor.g, t), Mathf.Lerp(animation.fromColor.b, animation.toColor.b, t), Mathf.Lerp(animation.fromColor.a, animation.toColor.a, t));
+                    Color color = Color.Lerp(animation.fromColor, animation.toColor, t);
                     if (canvasGroup != null)
                     {
                         canvasGroup.alpha = color.a;
