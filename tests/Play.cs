@@ -7,12 +7,16 @@ using UnityEngine;
 /// </summary>
 public static class Play
 {
-    /// <summary>Starts the level from a fresh engine and save, past its opening fade.</summary>
-    public static void start(int levelId)
+    /// <summary>
+    /// Starts the level from a fresh engine and save, past its opening fade. A test's own scene
+    /// data goes in through edit, run once the scene is built and before the level starts.
+    /// </summary>
+    public static void start(int levelId, System.Action edit = null)
     {
         SceneBuilder.reset();
         EngineHost.EchoLog = false;
         SceneBuilder.load(levelId);
+        edit?.Invoke();
         wait(2f);
     }
 

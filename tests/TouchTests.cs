@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// Touch on level elements through CameraControls.Update: drags move state, taps stamp, hits are
-/// forwarded, action cameras block input, the camera shakes, a laser casts its beam.
+/// forwarded, a breakable breaks, action cameras block input, the camera shakes, a laser casts its beam.
 /// </summary>
 public class TouchTests
 {
@@ -77,6 +77,32 @@ public class TouchTests
         Assert.Contains(CameraControls.inventory, i => i != null && i.itemId == 5); // Items.Symbol3
         Assert.False(LevelBase12.item_symbol3.visible);
         Assert.False(LevelBase12.symbolFw.usable);
+    }
+
+    [Fact]
+    public void TappingABreakableDropsItsPiecesShowsSmokeAndPlaysTheBreak()
+    {
+        // No level script names a breakable, so the test's scene has one: pickupNarrow tagged
+        // `break`, with two registered elements hung under it as its pieces.
+        Play.start(5, () => {
+            Transform jar = SceneBuilder.level.transform.Find("pickupNarrow");
+            SceneBuilder.level.GetComponent<LevelContainer>().levelData.instances.Single(i => i.identifier == "pickupNarrow").tags = new[] { new Tag { name = "break" } };
+            SceneBuilder.level.transform.Find("doorLeftLock").SetParent(jar, true);
+            SceneBuilder.level.transform.Find("note2coverLid").SetParent(jar, true);
+        });
+        Element jar = LevelBase5.pickupNarrow;
+        Play.tap(jar);
+        Assert.False(jar.usable);
+        Assert.Contains(jar.soundActivate.source.clip, AudioLib.jarBreak.Select(c => c.clip));
+        Assert.True(jar.soundActivate.source.isPlaying);
+        GameObject smoke = GameObject.Find("Smoke(Clone)");
+        Assert.True((smoke.transform.position - jar.gameObject.transform.position - Vector3.up * 0.9f).magnitude < 1e-3f);
+        Play.wait(1f);
+        foreach (Element piece in new[] { LevelBase5.doorLeftLock, LevelBase5.note2coverLid }) {
+            Assert.Equal(1f, piece.current, 3);
+            Assert.True((piece.gameObject.transform.localPosition - piece.instance.frames[1].position).magnitude < 1e-3f);
+        }
+        Assert.Equal(0f, LevelBase5.doorRightLock.current);
     }
 
     [Fact]
