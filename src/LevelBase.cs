@@ -319,12 +319,16 @@ public class LevelBase : MonoBehaviour {
     // Sounds //
 
     /// <summary>
-    /// Each pair's sound plays on a free 2D source, which the pairs share.
+    /// The pairs share one 2D source of their own, which the pool that one-shot sounds take from
+    /// never hands out; only one move plays at a time.
     /// </summary>
     public static void initMovementSounds(params CameraPairSound[] sounds) {
         movementSounds = sounds;
+        Sound first = sounds[0].sound;
+        AudioPlayer.create3DSource(first, new GameObject("MovementSounds"));
+        first.source.spatialBlend = 0f;
         foreach (CameraPairSound pair in sounds) {
-            pair.sound.source = AudioPlayer.getFree2DSource();
+            pair.sound.source = first.source;
         }
     }
 }

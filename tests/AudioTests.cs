@@ -269,4 +269,18 @@ public class AudioTests
         Play.wait(0.4f);
         Assert.Equal(0f, slide.source.volume);
     }
+
+    [Fact]
+    public void AOneShotAfterACameraMoveKeepsItsVolumeAndNoWalkStarts()
+    {
+        Play.start(5);
+        Sound walk = LevelBase.movementSounds[0].sound;
+        Sound pickup = new Sound(AudioLib.notePickup);
+        AudioPlayer.play2D(pickup);
+        float volume = pickup.source.volume;
+        Play.wait(0.1f);
+        Assert.Equal(volume, pickup.source.volume);
+        Play.wait(1f);
+        Assert.False(walk.isPlaying());
+    }
 }

@@ -23,4 +23,13 @@ public class StartTests
         Assert.Equal("5.", InGameUI.levelName.text);
         Assert.Contains("OpenBridge", LevelBase.openQuests);
     }
+
+    [Fact]
+    public void LevelOneHundredTwoAfterAnotherLevelHasNoQuestsAndNoMovementSounds()
+    {
+        Play.start(5);
+        Play.start(102);
+        Assert.Empty(LevelBase.openQuests);
+        Assert.Null(LevelBase.movementSounds);
+    }
 }
