@@ -200,7 +200,7 @@ public static class SceneBuilder
             vertices.Add((n - u + v) * 0.5f);
             vertices.Add((n + u + v) * 0.5f);
             vertices.Add((n + u - v) * 0.5f);
-            triangles.AddRange(new[] { start, start + 1, start + 2, start, start + 2, start + 3 });
+            triangles.AddRange(new[] { start, start + 2, start + 1, start, start + 3, start + 2 });
         }
         Mesh mesh = new Mesh { name = "Cube" };
         mesh.vertices = vertices.ToArray();
@@ -233,6 +233,14 @@ public static class SceneBuilder
         if (button) {
             obj.AddComponent<Button>();
         }
+        return obj;
+    }
+
+    /// <summary>A full-screen panel, hidden at first, whose image catches taps as the real panels do, so none reaches the level behind it.</summary>
+    static GameObject panel(string name, GameObject parent)
+    {
+        GameObject obj = ui(name, parent, ScreenWidth / 2f, ScreenHeight / 2f, ScreenWidth, ScreenHeight, false);
+        obj.AddComponent<Image>();
         return obj;
     }
 
@@ -292,10 +300,10 @@ public static class SceneBuilder
         inGameUI.pointerRef = image("uiPointer", walkthrough, w / 2f, h / 2f, 60f, 60f);
         inGameUI.fastForwardRef = image("uiFastForward", walkthrough, w - 60f, h - 180f, 100f, 100f).GetComponent<Image>();
 
-        inGameUI.hintsScreen = ui("uiHints", canvas, w / 2f, h / 2f, w, h, false);
+        inGameUI.hintsScreen = panel("uiHints", canvas);
         inGameUI.coinCount = text("uiCoinCount", inGameUI.hintsScreen, w / 2f, h / 2f);
         inGameUI.watchAds = ui("uiWatchAds", inGameUI.hintsScreen, w / 2f, h / 3f, 300f, 100f);
-        inGameUI.hintsBuyScreen = ui("uiHintsBuy", canvas, w / 2f, h / 2f, w, h, false);
+        inGameUI.hintsBuyScreen = panel("uiHintsBuy", canvas);
         inGameUI.discount25 = ui("uiDiscount25", inGameUI.hintsBuyScreen, w / 2f, h / 2f, 200f, 100f);
         inGameUI.discount40 = ui("uiDiscount40", inGameUI.hintsBuyScreen, w / 2f, h / 3f, 200f, 100f);
         // The buy buttons' texts, each with the price of its product (named by the id's last part, as
@@ -306,10 +314,10 @@ public static class SceneBuilder
             price.baseText = "%buy" + products[i] + "%";
             price.product = products[i + 1];
         }
-        inGameUI.hintsRewatchScreen = ui("uiHintsRewatch", canvas, w / 2f, h / 2f, w, h, false);
-        inGameUI.hintsWatchAllLevels = ui("uiHintsAllLevels", canvas, w / 2f, h / 2f, w, h, false);
+        inGameUI.hintsRewatchScreen = panel("uiHintsRewatch", canvas);
+        inGameUI.hintsWatchAllLevels = panel("uiHintsAllLevels", canvas);
 
-        GameObject menu = ui("uiMenu", canvas, w / 2f, h / 2f, w, h, false);
+        GameObject menu = panel("uiMenu", canvas);
         inGameUI.menuScreen = menu;
         inGameUI.menuOnScreen = ui("uiMenuOnScreen", menu, w / 2f, h / 2f, w, h);
         inGameUI.menuOffscreenLeft = ui("uiMenuOffscreenLeft", menu, -w / 2f, h / 2f, w, h);
@@ -326,7 +334,7 @@ public static class SceneBuilder
         inGameUI.actionCameraFrameRef.AddComponent<ActionCameraFrame>();
         inGameUI.actionCameraFrameRef.AddComponent<CanvasGroup>();
         inGameUI.actionCameraFrameRef.SetActive(false);
-        inGameUI.loadingRef = ui("uiLoading", canvas, w / 2f, h / 2f, w, h, false);
+        inGameUI.loadingRef = panel("uiLoading", canvas);
         // The overlay covers the screen; CameraControls decides when it catches taps.
         inGameUI.screenOverlayRef = image("uiScreenOverlay", canvas, w / 2f, h / 2f, w, h);
 

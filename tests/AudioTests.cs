@@ -283,4 +283,16 @@ public class AudioTests
         Play.wait(1f);
         Assert.False(walk.isPlaying());
     }
+
+    [Fact]
+    public void ASecondLevelInOneRunCrossFadesToItsSoundtrack()
+    {
+        Play.start(5);
+        Play.wait(20f);
+        Play.start(8);
+        for (int i = 0; i < 10; i++) {
+            Play.wait(1f);
+            Assert.Contains(music(), s => s.isPlaying && s.volume > 0.1f);
+        }
+    }
 }

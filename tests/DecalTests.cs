@@ -135,4 +135,14 @@ public class DecalTests
         target(new Vector3(100, 0, 0), new[] { new Vector3(0.6f, 0, 0), new Vector3(0.6f, 0, 0.3f), new Vector3(0.8f, 0, 0) }, 0, 1, 2);
         Assert.Empty(spawn(new Vector3(100, 0, 0), Vector3.one).vertices);
     }
+
+    [Fact]
+    public void ADecalOnAnElementOfABuiltLevelTakesItsTopFace()
+    {
+        Play.start(5);
+        Transform b1 = LevelBase5.b1.gameObject.transform;
+        b1.gameObject.AddComponent<DecalTarget>();
+        Mesh mesh = spawn(b1.position + Vector3.up * b1.lossyScale.y * 0.5f, b1.lossyScale * 0.5f);
+        Assert.NotEmpty(mesh.vertices);
+    }
 }

@@ -96,6 +96,17 @@ public class InGameUITests : IDisposable
     }
 
     [Fact]
+    public void AnOpenMenuKeepsTapsFromTheLevel()
+    {
+        ui.menu();
+        Play.tap(LevelBase5.item_bp3);
+        Assert.Null(CameraControls.inventory[0]);
+        ui.menuBack();
+        Play.tap(LevelBase5.item_bp3);
+        Assert.NotNull(CameraControls.inventory[0]);
+    }
+
+    [Fact]
     public void HelpOpensTheScreenForCoinsAndAds()
     {
         ui.help();

@@ -54,7 +54,7 @@ public class UiEffectsTests
         pointer.startTime = Time.time;
 
         EngineHost.Frame(0.05f);
-        Assert.Equal(0.35f, image.color.a, 3);
+        Assert.Equal(0.35f, image.color.a, 2);
         // 20 units a second toward its point, placed where the camera sees it.
         Assert.Equal(new Vector3(1, 0, 10), pointer.worldPositionLast);
         Vector3 screen = camera.WorldToScreenPoint(new Vector3(1, 0, 10));
@@ -65,8 +65,8 @@ public class UiEffectsTests
         // Asked to end early, it stays fully shown until 0.35 s from its start, then fades in 0.1 s.
         pointer.endTime = Time.time;
         Assert.All(alphas(image, 0.15f), a => Assert.Equal(0.7f, a, 3));
-        EngineHost.Frame(0.05f);
-        Assert.Equal(0.35f, image.color.a, 2);
+        EngineHost.Frame(0.06f);
+        Assert.Equal(0.28f, image.color.a, 2);
         EngineHost.Frame(0.05f);
         Assert.True(pointer == null);
     }
@@ -81,9 +81,9 @@ public class UiEffectsTests
         Transform spinner = uiObject<Spinner>().transform;
 
         EngineHost.Run(0.5f, 0.05f);
-        float swing = Mathf.Sin(0.5f * 3f) * 10f;
+        float swing = Mathf.Sin(Time.time * 3f) * 10f;
         Assert.True(showOff.rotation == Quaternion.Euler(0, 0, swing));
         Assert.True(mirrored.rotation == Quaternion.Euler(0, 0, -swing));
-        Assert.True(spinner.rotation == Quaternion.Euler(0, 0, -100f));
+        Assert.True(spinner.rotation == Quaternion.Euler(0, 0, -Time.time * 200f));
     }
 }

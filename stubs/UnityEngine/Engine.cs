@@ -137,8 +137,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Destroys the objects of every scene and clears time, input, logs and cached resources.
-        /// Objects kept by DontDestroyOnLoad stay, as they do for the whole run of the game.
+        /// Destroys the objects of every scene and clears input, logs and cached resources. Objects
+        /// kept by DontDestroyOnLoad stay, as they do for the whole run of the game, and so Time.time
+        /// goes on from where it is: it never goes back across scene loads.
         /// </summary>
         public static void Reset()
         {
@@ -153,7 +154,6 @@ namespace UnityEngine
             Log.Clear();
             AnalyticsEvents.Clear();
             Resources.cache.Clear();
-            Time.time = 0f;
             Time.deltaTime = 0f;
             Input.reset();
             EventSystems.EventSystem.current = null;
