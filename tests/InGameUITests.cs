@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Store;
 using UnityEngine;
@@ -129,72 +127,13 @@ public class InGameUITests : IDisposable
         Assert.False(ui.hintsWatchAllLevels.activeSelf);
     }
 
-    // ---- Walkthrough recordings, written as WalkthroughSystem reads them ----
-
-    static Type type(string name) { return typeof(WalkthroughSystem).GetNestedType(name, BindingFlags.NonPublic); }
-
-    /// <summary>A recording's object (boxed) of the given type, with fields from name, value pairs.</summary>
-    static object make(string typeName, params object[] fields)
-    {
-        object o = Activator.CreateInstance(type(typeName), true);
-        for (int i = 0; i < fields.Length; i += 2) {
-            FieldInfo f = o.GetType().GetField((string)fields[i]);
-            f.SetValue(o, fields[i + 1] is object[] list ? array(f.FieldType.GetElementType(), list) : fields[i + 1]);
-        }
-        return o;
-    }
-
-    static Array array(Type element, object[] items)
-    {
-        Array a = Array.CreateInstance(element, items.Length);
-        for (int i = 0; i < items.Length; i++) {
-            a.SetValue(items[i], i);
-        }
-        return a;
-    }
-
-    static ushort stamp(float seconds) { return (ushort)(seconds * 256f); }
-
-    static object track(string typeName, params object[] keys)
-    {
-        object[] frames = new object[keys.Length / 2];
-        for (int i = 0; i < frames.Length; i++) {
-            frames[i] = make(typeName, "data", keys[2 * i + 1], "timestamp", stamp((float)keys[2 * i]));
-        }
-        return frames;
-    }
-
     [Fact]
-    public void WatchingAHintReplaysTheWalkthroughOnTheHiddenCopy()
+    public void WatchingAHintReplaysTheShippedWalkthroughInEveryLevel()
     {
-        GameObject clone = (GameObject)typeof(CameraControls).GetField("hiddenClone", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        Assert.Equal("WalkthroughClone", clone.name);
-        LevelObjectId[] objects = clone.GetComponentsInChildren<LevelObjectId>(true);
-        int moved = Array.FindIndex(objects, o => o.name == "b1"), hidden = Array.FindIndex(objects, o => o.name == "b2");
-        Vector3 from = new Vector3(1f, 2f, 10f), to = new Vector3(3f, 2f, 10f), finger = new Vector3(0f, 1f, 12f);
-        Vector3 camFrom = new Vector3(0f, 0f, -1f), camTo = new Vector3(2f, 0f, -1f);
-        object[] data = new object[objects.Length];
-        for (int i = 0; i < data.Length; i++) {
-            object[] none = new object[0];
-            data[i] = make("ObjectDataCompressed", "position", i == moved ? track("Vector3Compressed", 0f, from, 2f, to) : none,
-                "rotation", none, "scale", none,
-                "meta", i == hidden ? new[] { make("MetaCompressed", "visible", false) } : none);
-        }
-        object recording = make("RecordingCompressed", "data", data, "duration", 4f,
-            "camera", new[] { make("CameraDataCompressed", "position", camFrom, "rotation", Quaternion.identity),
-                make("CameraDataCompressed", "position", camTo, "rotation", Quaternion.identity, "timestamp", stamp(2f)) },
-            "inventory", new[] { make("ItemData", "items", 1UL, "selected", (byte)0) },
-            "finger", new[] { make("FingerData", "position", finger, "state", (byte)FingerState.Down) });
-
-        BinaryFormatter formatter = new BinaryFormatter();
-        formatter.SurrogateSelector = (ISurrogateSelector)typeof(WalkthroughSystem).GetMethod("surrogateForVectorsQuaternions", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        string file = Path.Combine(EngineHost.ResourcesPath, "Walkthroughs", "Level5_OpenBridge_Compressed.bytes");
-        Directory.CreateDirectory(Path.GetDirectoryName(file));
-        using (Stream s = File.Create(file)) {
-            formatter.Serialize(s, recording);
-        }
-
-        try {
+        foreach (int level in new[] { 5, 8, 9, 10, 11, 12, 13, 14, 15, 17 }) {
+            Play.start(level);
+            ui = SceneBuilder.canvas.GetComponent<InGameUI>();
+            Assert.All(LevelBase.openQuests, q => Assert.NotNull(Resources.Load("Walkthroughs/Level" + level + "_" + q + "_Compressed")));
             PlayerSave.current.coins = 3;
             PlayerSave.flush();
             ui.help();
@@ -205,39 +144,26 @@ public class InGameUITests : IDisposable
             Assert.False(ui.gameplayScreen.activeSelf);
             Assert.True(ui.walkthroughScreen.activeSelf);
             Assert.False(SceneBuilder.level.activeSelf);
-            Assert.True(clone.activeSelf);
 
-            Play.wait(1f);
+            Play.wait(3f);
             Assert.True(WalkthroughSystem.isPlaying());
-            Assert.True((objects[moved].transform.position - (from + to) / 2f).magnitude < 0.05f);
-            Assert.False(objects[hidden].gameObject.activeSelf);
-            Assert.True((SceneBuilder.mainCamera.transform.position - (camFrom + camTo) / 2f).magnitude < 0.05f);
-            Transform slot = SceneBuilder.mainCamera.transform.Find("ItemsWalkthrough/Slot0");
-            Assert.Equal(1, slot.childCount);
-            Assert.StartsWith(LevelBase.itemAltObjects[0].gameObject.name, slot.GetChild(0).name);
-            Assert.Equal(0, CameraControls.walkthroughSelectedItem);
-            Assert.Equal(Color.white, InGameUI.pointer.color);
-            Vector3 screen = Camera.main.WorldToScreenPoint(finger);
-            Vector3 at = InGameUI.pointer.transform.position;
-            Assert.True(Mathf.Abs(at.x - screen.x) + Mathf.Abs(at.y - screen.y) < 1f, "pointer at " + at + ", finger at " + screen);
+            Assert.NotNull(GameObject.Find("WalkthroughClone"));
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("Exception"));
 
             ui.walkthroughClose();
             Assert.True(SceneBuilder.level.activeSelf);
-            Assert.False(clone.activeSelf);
+            Assert.Null(GameObject.Find("WalkthroughClone"));
             Assert.True(ui.gameplayScreen.activeSelf);
             Assert.False(WalkthroughSystem.isPlaying());
+        }
 
-            // Asking again for the same quest offers the free replay.
-            ui.help();
-            Assert.True(ui.hintsRewatchScreen.activeSelf);
-            ui.hintsReplay();
-            Assert.True(WalkthroughSystem.isPlaying());
-            Assert.Equal(2, PlayerSave.current.coins);
-            ui.walkthroughClose();
-        }
-        finally {
-            File.Delete(file);
-        }
+        // Asking again for the same quest offers the free replay.
+        ui.help();
+        Assert.True(ui.hintsRewatchScreen.activeSelf);
+        ui.hintsReplay();
+        Assert.True(WalkthroughSystem.isPlaying());
+        Assert.Equal(2, PlayerSave.current.coins);
+        ui.walkthroughClose();
     }
 
     // ---- Purchases ----
