@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The in-game UI in level 5's scene: the menu and its settings, help and the hint walkthrough,
-/// purchases through the store stand-in. Buttons have no click in the stand-in, so a press is a
+/// The in-game UI in level 5's scene: the menu and its settings, help, the hint walkthrough (in
+/// every level's scene), purchases through the store stand-in. Buttons have no click in the stand-in, so a press is a
 /// call of the InGameUI method the button is wired to.
 /// </summary>
 public class InGameUITests : IDisposable
