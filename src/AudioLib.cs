@@ -222,12 +222,13 @@ public static class AudioLib
     }
 
     /// <summary>
-    /// Builds the path with Path.Combine, e.g. "Audio/Sfx/StoneSlide" for StoneSlide.
+    /// Builds the path with forward slashes, which Resources.Load takes on every platform, e.g.
+    /// "Audio/Sfx/StoneSlide" for StoneSlide.
     /// </summary>
     private static LoadedAudioClip load(string name, float volume = 1f, string directory = DIRECTORY_SFX)
     {
-        string directory1 = Path.Combine("Audio", directory);
-        string fullPath = Path.Combine(directory1, name);
+        string directory1 = "Audio/" + directory;
+        string fullPath = directory1 + "/" + name;
 
         // Resources.Load returns null for a missing path and the "as" cast gives null for a
         // non-clip asset, so a misnamed file yields an entry with a null clip rather than an error

@@ -228,14 +228,13 @@ public class AudioPlayer
         {
             // Crossfade to the next
             transitionToSoundtrack(soundtracks[activeSoundtrack], 3.0f);
-            // Not stamped in the IN_TRANSITION branch below, so that fade keeps the earlier start
-            // time and its progress jumps ahead.
             transitionStart = Time.time;
         }
         else if (soundtrackState == SoundtrackState.IN_TRANSITION)
         {
             // Cut the current and crossfade to the next
             transitionToSoundtrack(soundtracks[activeSoundtrack], 3.0f);
+            transitionStart = Time.time;
         }
     }
 

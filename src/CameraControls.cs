@@ -619,7 +619,7 @@ public class CameraControls : MonoBehaviour {
         }
         // The smoothed value follows the soft-clamped target with weight deltaTime, so it lags the
         // raw axis value.
-        axis.currentSmooth = Mathf.SmoothStep(logClamp(axis.current, axis.min, axis.max), axis.currentSmooth, Time.deltaTime * 1);        
+        axis.currentSmooth = Mathf.SmoothStep(axis.currentSmooth, logClamp(axis.current, axis.min, axis.max), Time.deltaTime * 1);        
     }
 
     public static void showActionCamera(Element cameraElement, float duration = 4f, float delay = 0f) {

@@ -10,8 +10,8 @@ public partial class GeometryDecal : MonoBehaviour
     private const int MAXIMUM_DECAL_BASE = 32000;
 
     /// <summary>
-    /// Shared scratch buffers reused by every decal build; the mesh is copied out at exact size
-    /// afterwards, so only one build may run at a time.
+    /// Shared scratch buffers reused by every decal build and doubled when a build outgrows them;
+    /// the mesh is copied out at exact size afterwards, so only one build may run at a time.
     /// </summary>
     private static Vector3[] decalVertices = new Vector3[MAXIMUM_DECAL_BASE];
     private static Vector2[] decalUvs = new Vector2[MAXIMUM_DECAL_BASE];
@@ -102,6 +102,14 @@ public partial class GeometryDecal : MonoBehaviour
             //foreach triangle in the mesh
             for (int i = 0; i < triangles.Length; i += 3)
             {
+                // One triangle adds at most three vertices for each point of its clipped polygon.
+                if (countedVertices + cropped.Length * 3 > decalVertices.Length)
+                {
+                    Array.Resize(ref decalVertices, decalVertices.Length * 2);
+                    Array.Resize(ref decalUvs, decalUvs.Length * 2);
+                    Array.Resize(ref decalTriangles, decalTriangles.Length * 2);
+                }
+
                 Vector3[] triangleVertices = new Vector3[] { transformMatrix.MultiplyPoint3x4(vertices[triangles[i]]), transformMatrix.MultiplyPoint3x4(vertices[triangles[i + 1]]), transformMatrix.MultiplyPoint3x4(vertices[triangles[i + 2]]) };
                 Vector3[] triangleNormals = new Vector3[] { transformMatrix.MultiplyVector(normals[triangles[i]]), transformMatrix.MultiplyVector(normals[triangles[i + 1]]), transformMatrix.MultiplyVector(normals[triangles[i + 2]]) };
 

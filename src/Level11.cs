@@ -584,8 +584,8 @@ public class Level11 : LevelBase11
 
     /// <summary>
     /// This advances an element one hotspot along. Stepping onto or past the last hotspot targets
-    /// 1, which Update wraps to 0. With six hotspots, the index goes through 1, 2, 3, 4 and then 5,
-    /// which wraps the element back to rest.
+    /// 1, which Update wraps to 0. Six steps give seven hotspots, 0 to 1, so the index goes through
+    /// 1, 2, 3, 4, 5 and then 6, which wraps the element back to rest.
     /// </summary>
     private static void setNextHotspot6(Element element)
     {

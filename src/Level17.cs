@@ -665,7 +665,7 @@ public class Level17 : LevelBase17
 		p3Lid.soundSlide = new Sound (AudioLib.stoneCaseSlide, true, 30f, 55f, 1);
 		p3start.soundSlide = new Sound (AudioLib.stoneSlide, true, 0, 3, 1);
 		p3r1b1.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
-		p3r1b1.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
+		p3r1b2.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
 		p3r1b3.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
 		p3r2b1.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
 		p3r2b2.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);

@@ -325,7 +325,7 @@ public class Level8 : LevelBase8
                 stampNow(portalCover, 1);
                 item_shelfKey.gameObject.transform.position = portalCoverKeyhole.gameObject.transform.position;
                 item_shelfKey.gameObject.transform.rotation = portalCoverKeyhole.gameObject.transform.rotation;
-                item_shelfKey.gameObject.transform.localScale = shelfKeyhole.gameObject.transform.localScale;
+                item_shelfKey.gameObject.transform.localScale = portalCoverKeyhole.gameObject.transform.localScale;
                 item_shelfKey.visible = item_shelfKey.usable = portalZoom.usable = true;
                 portalCoverKeyhole.usable = false;
             }
@@ -789,8 +789,8 @@ public class Level8 : LevelBase8
 
     /// <summary>
     /// This moves the segment's target to the next stop. When the next index reaches the last
-    /// hotspot or beyond (5 or more of 6), the target becomes 1, which the Update loop wraps to 0.
-    /// For example, a segment at hotspot 4 moves to target 1 and ends at 0.
+    /// hotspot or beyond (6 of the seven from 0 to 1), the target becomes 1, which the Update loop
+    /// wraps to 0. For example, a segment at hotspot 5 moves to target 1 and ends at 0.
     /// </summary>
     private static void setNextHotspot6(Element element)
     {

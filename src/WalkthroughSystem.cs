@@ -268,14 +268,14 @@ public class WalkthroughSystem
 
         ulong packed = 0;
 
-        // Only logged. Each item takes 8 bits, so a ulong holds at most 8 slots; the shift count
-        // wraps at 64 bits, so slots from index 8 onward corrupt the lower bytes.
-        if (inventory.Length > 10)
+        // Only logged. Each item takes 8 bits, so a ulong holds at most 8 slots; slots from index 8
+        // onward are left out.
+        if (inventory.Length > 8)
         {
-            UnityEngine.Debug.LogError("We don't support walkthroughs for more than 10 items currently!");
+            UnityEngine.Debug.LogError("We don't support walkthroughs for more than 8 items currently!");
         }
 
-        for (int i = 0; i < inventory.Length; i++)
+        for (int i = 0; i < Mathf.Min(inventory.Length, 8); i++)
         {
             if (inventory[i] != null)
             {
@@ -390,18 +390,17 @@ public class WalkthroughSystem
 
                     float nextTimestamp = 0;
 
-                    // Unlike position and rotation, this picks the last keyframe at or before the
-                    // current time and then steps back one, so scale is interpolated one keyframe
-                    // behind.
                     for (int j = 0; j < data.scale.Length; j++)
                     {
-                        if (timestampFromUShort(data.scale[j].timestamp) <= timestamp)
-                        {
-                            nextKeyframe = j;
+                        nextKeyframe = j;
 
-                            nextTimestamp = timestampFromUShort(data.scale[j].timestamp);
+                        if (timestampFromUShort(data.scale[j].timestamp) >= timestamp)
+                        {
+                            break;
                         }
                     }
+
+                    nextTimestamp = timestampFromUShort(data.scale[nextKeyframe].timestamp);
 
                     int previousKeyframe = Mathf.Max(0, nextKeyframe - 1);
 
@@ -569,7 +568,7 @@ public class WalkthroughSystem
     public static void loadWalkthrough(int level, string quest)
     {
         // If the asset is missing or the data is corrupt, the exception is swallowed and
-        // recordingCompressed keeps its previous value, which may be null.
+        // recordingCompressed is null, so play() starts no replay.
         try
         {
             // The level parameter is ignored; the path is built from levelContainer.levelId, so
@@ -587,11 +586,17 @@ public class WalkthroughSystem
         catch
         {
             // No walkthrough
+            recordingCompressed = null;
         }
     }
 
     public static void play()
     {
+        if (recordingCompressed == null)
+        {
+            return;
+        }
+
         levelContainer.gameObject.SetActive(false);
 
         hiddenClone.SetActive(true);

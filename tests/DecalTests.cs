@@ -77,6 +77,17 @@ public class DecalTests
         Vector3[] stepLocal = vertices.Where(v => Mathf.Abs(v.y - 0.25f) < 1e-4f).ToArray();
         Assert.Equal(new[] { new Vector3(-0.1f, 0.25f, -0.1f), new Vector3(-0.1f, 0.25f, 0.1f), new Vector3(0.1f, 0.25f, -0.1f) }, stepLocal);
         Assert.Equal(3, vertices.Length - vertices.Count(v => Mathf.Abs(v.y) < 1e-4f));
+
+        // A dense mesh gives more vertices than the first buffers hold: every triangle is kept.
+        Vector3[] dense = new Vector3[36000];
+        int[] denseTriangles = new int[dense.Length];
+        for (int i = 0; i < dense.Length; i++)
+        {
+            dense[i] = new Vector3(i / 3 % 100 * 0.008f - 0.4f + (i % 3 == 1 ? 0.005f : 0f), 0, i / 300 * 0.006f - 0.4f + (i % 3 == 2 ? 0.005f : 0f));
+            denseTriangles[i] = i;
+        }
+        target(new Vector3(30, 0, 30), dense, denseTriangles);
+        Assert.Equal(dense.Length, spawn(new Vector3(30, 0, 30), new Vector3(2, 1, 2)).vertices.Length);
     }
 
     [Fact]

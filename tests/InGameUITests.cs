@@ -164,6 +164,15 @@ public class InGameUITests : IDisposable
         Assert.True(WalkthroughSystem.isPlaying());
         Assert.Equal(2, PlayerSave.current.coins);
         ui.walkthroughClose();
+
+        // A quest with no walkthrough replays nothing: not the one watched before.
+        LevelBase.openQuests.Insert(0, "NoWalkthrough");
+        ui.help();
+        ui.hintsWatchHint();
+        Play.wait(1f);
+        Assert.False(WalkthroughSystem.isPlaying());
+        Assert.True(SceneBuilder.level.activeSelf);
+        ui.walkthroughClose();
     }
 
     // ---- Purchases ----
