@@ -226,8 +226,7 @@ public static class AudioLib
     /// </summary>
     private static LoadedAudioClip load(string name, float volume = 1f, string directory = DIRECTORY_SFX)
     {
-        string directory1 = "Audio/" + directory;
-        string fullPath = directory1 + "/" + name;
+        string fullPath = "Audio/" + directory + "/" + name;
 
         // Resources.Load returns null for a missing path and the "as" cast gives null for a
         // non-clip asset, so a misnamed file yields an entry with a null clip rather than an error

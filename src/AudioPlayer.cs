@@ -172,9 +172,7 @@ public class AudioPlayer
         // Random.Range with ints excludes the upper bound, so this picks a valid index; an empty
         // array makes it 0 and the lookup throws.
         int clipIndex = Random.Range(0, sound.loaded.Length);
-        LoadedAudioClip temp = sound.loaded[clipIndex];
-
-        sound.source.clip = temp.clip;
+        sound.source.clip = sound.loaded[clipIndex].clip;
         sound.source.loop = sound.loop;
         sound.clipIndex = clipIndex;
         

@@ -233,7 +233,7 @@ public class CameraControls : MonoBehaviour {
         itemCamera = itemCameraConnector;
 
         GameObject mainLevelObj = GameObject.FindWithTag("Level");
-        hiddenClone = (GameObject)Instantiate(mainLevelObj);
+        hiddenClone = Instantiate(mainLevelObj);
         hiddenClone.name = "WalkthroughClone";
         hiddenClone.SetActive(false);
 
@@ -273,8 +273,7 @@ public class CameraControls : MonoBehaviour {
                 Renderer renderer = mainLevelObj.transform.GetChild(i).GetComponent<Renderer>();
                 if (renderer != null && renderer.sharedMaterial.name == "PWater") {
                     uint colorPacked = waterColors[levelNumber - 1];
-                    Color32 color32 = UnityUtils.hexToColor32(colorPacked);
-                    Color color = new Color32(color32.r, color32.g, color32.b, color32.a);
+                    Color color = UnityUtils.hexToColor32(colorPacked);
                     // Setting the color through material creates a copy of the material, so the
                     // shared water material is left untouched.
                     renderer.material.SetColor("_TintColor", color);
@@ -436,8 +435,7 @@ public class CameraControls : MonoBehaviour {
                 obj.transform.SetParent(slot.transform, true);
                 obj.layer = LayerMask.NameToLayer("Item");
                 
-                Vector3 scale = Vector3.one;
-                ItemTransformOffset transform = new ItemTransformOffset(Vector3.zero, Quaternion.identity, scale);
+                ItemTransformOffset transform = new ItemTransformOffset(Vector3.zero, Quaternion.identity, Vector3.one);
                 // Items with no offset entry use the identity pose at unit scale.
                 if (itemIndex < LevelBase.itemTransforms.Length) {
                     transform = LevelBase.itemTransforms[itemIndex];
@@ -1254,7 +1252,7 @@ public class CameraControls : MonoBehaviour {
                         } else {
                             laserHitResource = Resources.Load<GameObject>("PParticlesLaserHit");
                         }
-                        elements[i].laserHitEffect = (GameObject)Instantiate(laserHitResource, Vector3.zero, Quaternion.identity);
+                        elements[i].laserHitEffect = Instantiate(laserHitResource, Vector3.zero, Quaternion.identity);
                     }
 
                     // A zero hit position stands for no hit, so the particle effect is hidden.

@@ -379,7 +379,7 @@ public class Level10 : LevelBase10 {
 				LevelBase.solveQuest("UseScrew");
 			}
 			if (step4.focused && doorStraight.current > .9f) CameraControls.pushCamera(camStep4);
-			if (stepRight3.focused) CameraControls.pushCamera(camRight3, (Element)null, 0.8f);
+			if (stepRight3.focused) CameraControls.pushCamera(camRight3, null, 0.8f);
 			if (zoomLeft3.focused) CameraControls.pushCamera(camLeftB, camLeftBVia, .9f);
 			if (zoomC3.focused) CameraControls.pushCamera(camC3);
 			if (zoomLeft5.focused) CameraControls.pushCamera(camTop, camLeft6, .8f);

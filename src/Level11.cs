@@ -498,7 +498,7 @@ public class Level11 : LevelBase11
                         {
                             // current is rounded to two decimals before the compare, so a resting
                             // 0.1666667 matches the mask value 0.17.
-                            if (!Mathf.Approximately((float)Math.Round((double)p[i][j].current, 2), secretSuccessMask[i][j]))
+                            if (!Mathf.Approximately((float)Math.Round(p[i][j].current, 2), secretSuccessMask[i][j]))
                             {
                                 finishCondition = false;
                                 break;
