@@ -189,7 +189,7 @@ public class CameraControls : MonoBehaviour {
         }
 
         hintHintTimestamp = Time.time;
-        cameraDistanceThreshold = hintDurationMin;
+        cameraDistanceThreshold = 60f;
         shakeTimestamp = -1f;
 
         AudioLib.load();

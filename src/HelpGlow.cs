@@ -10,10 +10,10 @@ public class HelpGlow : MonoBehaviour
         // alpha 0.5.
         float alpha = Mathf.Clamp01(((Time.time - CameraControls.hintHintTimestamp) * 2.0f) - 60.0f);        
         // Fades out over one second, gone 90 s after the timestamp.
-        float alpha2 = 1.0f - Mathf.Clamp01((Time.time - CameraControls.hintHintTimestamp) - 90.0f + 1.0f);
+        float alpha2 = 1.0f - Mathf.Clamp01((Time.time - CameraControls.hintHintTimestamp) - CameraControls.hintDurationMax + 1.0f);
         // Pulse slows from 8 to 3 radians per second across the 20 s after the 60 s mark; Lerp
         // clamps outside that range.
-        float timingSpeed = Mathf.Lerp(8.0f, 3.0f, (Time.time - CameraControls.hintHintTimestamp - 60.0f) * 0.05f);
+        float timingSpeed = Mathf.Lerp(8.0f, 3.0f, (Time.time - CameraControls.hintHintTimestamp - CameraControls.hintDurationMin) * 0.05f);
 
         // Phase is summed up rather than taken from time, so speed changes do not make the pulse
         // jump.

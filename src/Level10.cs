@@ -18,8 +18,8 @@ public class Level10 : LevelBase10 {
 	static float[] signals4;
 
 	/// <summary>
-	/// The order must match the item objects passed to initItems. usingItem(0..3) and takeItem rely
-	/// on it: 0 is Key, 1 is Pole, 2 is Plank, 3 is Conductor.
+	/// The order must match the item objects passed to initItems, which usingItem and takeItem rely
+	/// on.
 	/// </summary>
 	enum Items { Key, Pole, Plank, Conductor } // remembers items list in scene exactly, dont forget
 	static Hotspot[] pullerHotspots;
@@ -79,8 +79,8 @@ public class Level10 : LevelBase10 {
 		LevelBase.initItems(typeof(Items), new ItemTransformOffset[] { new ItemTransformOffset(00, 00, 00, +165.1f, +127.2f, +42.8f, 12), new ItemTransformOffset(.03f, .1f, 00, -124.2470f, -138.624f, -3.96499f, 26), new ItemTransformOffset(00, 00, 00, -64f, +136.09f, -85.3f, 16), new ItemTransformOffset(-.01f, -.15f, 00, -83.3f, +502.2f, 00, 26) }, item_chestKeyFloor, item_pole, item_plank, item_conductor);
 
 		// access item alt objects directly
-		LevelBase.itemAltObjects[1] = item_poleInventory;
-		LevelBase.itemAltObjects[2] = item_plankInventory;
+		LevelBase.itemAltObjects[(int)Items.Pole] = item_poleInventory;
+		LevelBase.itemAltObjects[(int)Items.Plank] = item_plankInventory;
 
 		// hintsIndex below assumes each puller has two hotspots (index 0 or 1). More would index
 		// past the end of hintMap.
@@ -334,14 +334,14 @@ public class Level10 : LevelBase10 {
 				if (jList[i].focused) LevelBase.stampNow(jList[i], !LevelBase.wasStamped(jList[i]) ? 1 : -jList[i].direction);
 			}
 			// player plant pole and plank into plank fence
-			if (LevelBase.usingItem(1) && placePole.hit) {
+			if (LevelBase.usingItem((int)Items.Pole) && placePole.hit) {
 				polePlaced.visible = true;
 				CameraControls.removeUsedItem();
 				LevelBase.solveQuest("UsePole");
 			}
 			// The plank can only be placed after the pole. Placing it also makes placePole
 			// unusable.
-			if (LevelBase.usingItem(2) && placePole.hit && polePlaced.visible) {
+			if (LevelBase.usingItem((int)Items.Plank) && placePole.hit && polePlaced.visible) {
 				placePole.usable = false;
 				plankPlaced.visible = true;
 				CameraControls.removeUsedItem();
@@ -367,7 +367,7 @@ public class Level10 : LevelBase10 {
 				LevelBase.solveQuest("GetPlank");
 			}
 			// conductor into receiver
-			if (LevelBase.usingItem(3) && placeConductor.hit) {
+			if (LevelBase.usingItem((int)Items.Conductor) && placeConductor.hit) {
 				conductorPlaced.visible = true;
 				CameraControls.removeUsedItem();
 				CameraControls.showActionCamera(camLookLaserActivated, 1, .3f);
@@ -398,7 +398,7 @@ public class Level10 : LevelBase10 {
 				CameraControls.finishLevel(camThroughPortal);
 				LevelBase10.portal.soundLoop.source.mute = true;
 			}
-			if (LevelBase.usingItem(0) && placeKey.hit && LevelBase.stampNow(chestKey, 2)) {
+			if (LevelBase.usingItem((int)Items.Key) && placeKey.hit && LevelBase.stampNow(chestKey, 2)) {
 				portal.usable = true;
 				placeKey.visible = false;
 				CameraControls.removeUsedItem();

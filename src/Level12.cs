@@ -35,10 +35,10 @@ public class Level12 : LevelBase12 {
 		"UseKey"
 	};
 	/// <summary>
-	/// Values are Items enum values, not symbol numbers. Symbol1 is 3, so slot 1 needs Symbol4 (6)
-	/// and slot 4 needs Symbol1 (3).
+	/// Values are Items enum values, not symbol numbers: slot 1 needs Symbol4 and slot 4 needs
+	/// Symbol1.
 	/// </summary>
-	private static int[] correctSlots = { 6, 7, 8, 3, 4, 5};
+	private static int[] correctSlots = { (int)Items.Symbol4, (int)Items.Symbol5, (int)Items.Symbol6, (int)Items.Symbol1, (int)Items.Symbol2, (int)Items.Symbol3};
 	private static Element[] symbols;
 	private static Element[] slots;
 	private static Element[] spinners;

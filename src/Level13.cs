@@ -708,10 +708,9 @@ public class Level13 : LevelBase13{
 				// The portal's ambience loop is muted as the level finishes.
 				LevelBase13.portal.soundLoop.source.mute = true;
 			}
-			// Item 0 is Items.Key. Because of short-circuit evaluation, chestKey is stamped only
-			// when the key is used on placeKey, and the placement succeeds only if that stamp
-			// succeeds.
-			if(usingItem(0) && LevelBase13.placeKey.hit && stampNow (LevelBase13.chestKey, 2, 0)){
+			// Because of short-circuit evaluation, chestKey is stamped only when the key is used on
+			// placeKey, and the placement succeeds only if that stamp succeeds.
+			if(usingItem((int)Items.Key) && LevelBase13.placeKey.hit && stampNow (LevelBase13.chestKey, 2, 0)){
 
 				LevelBase13.portal.usable = true;
 				LevelBase13.placeKey.usable = false;

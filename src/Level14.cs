@@ -312,14 +312,14 @@ public class Level14 : LevelBase14
 
 			if (item_pick.focused)
 			{
-				CameraControls.takeItem(LevelBase14.item_pick, 0, true);
+				CameraControls.takeItem(LevelBase14.item_pick, (int)Items.PickAxe, true);
 				solveQuest("GetPickaxe");
 			}
 
 			// The key can be taken only after keyLid has been stamped by the key-chest pattern.
 			if (item_chestKeyPickUp.focused && wasStamped(keyLid))
 			{
-				CameraControls.takeItem(LevelBase14.item_chestKeyPickUp, 1, true);
+				CameraControls.takeItem(LevelBase14.item_chestKeyPickUp, (int)Items.Key, true);
 				solveQuest("GetKey");
 			}
 
@@ -354,7 +354,7 @@ public class Level14 : LevelBase14
 
 			// This requires the key item, a hit on the placement spot, and a successful stamp, so
 			// a repeated use after placement does nothing.
-			if (usingItem(1) && portalPlacement.hit && stampNow(chestKeyPlaced, 2))
+			if (usingItem((int)Items.Key) && portalPlacement.hit && stampNow(chestKeyPlaced, 2))
 			{
 				portal.usable = true;
 				portalPlacement.usable = false;
@@ -369,7 +369,7 @@ public class Level14 : LevelBase14
 				solveQuest("UseKey");
 			}
 
-			if (usingItem(0) && downCrackedWall.hit)
+			if (usingItem((int)Items.PickAxe) && downCrackedWall.hit)
 			{
 				stampNow(downCrackedWall1);
 				stampNow(downCrackedWall2);
@@ -378,7 +378,7 @@ public class Level14 : LevelBase14
 				downCrackedWall.visible = false;
 			}
 
-			if (usingItem(0) && topCrackedWall.hit)
+			if (usingItem((int)Items.PickAxe) && topCrackedWall.hit)
 			{
 				stampNow(topCrackedWall1);
 				stampNow(topCrackedWall2);
@@ -394,7 +394,7 @@ public class Level14 : LevelBase14
 				solveQuest("BreakWall");
 			}
 
-			if (usingItem(0) && crackedPillar.hit)
+			if (usingItem((int)Items.PickAxe) && crackedPillar.hit)
 			{
 				stampNow(crackedPillar1);
 				stampNow(crackedPillar2);

@@ -537,9 +537,9 @@ public class Level17 : LevelBase17
 		setLasers ();
 
 		// "custom" cams type
-		camStep1.cameraType = camStep2.cameraType = camStep3.cameraType = (CameraType)1;
-		camTempleEnter.cameraType = camTempleMiddleStart.cameraType = camLaserRight.cameraType = (CameraType)2;
-		camTempleEnter2.cameraType = camLaserMid.cameraType = (CameraType)3;
+		camStep1.cameraType = camStep2.cameraType = camStep3.cameraType = CameraType.LookX50;
+		camTempleEnter.cameraType = camTempleMiddleStart.cameraType = camLaserRight.cameraType = CameraType.LookX100;
+		camTempleEnter2.cameraType = camLaserMid.cameraType = CameraType.LookX200;
 		camButtonsPuzzle.cameraType = CameraType.LookX360;
 
 		// reset timers

@@ -330,27 +330,27 @@ public class Level5 : LevelBase5
 	/// </summary>
 	private static Element getSelectedBp(){
 		//See seletected blueprint and get the corresponding element in item blueprint list
-		if (usingItem(0))
+		if (usingItem((int)Items.bp1))
 		{
 			return item_bp1;
 		}
 
-		else if (usingItem(1))
+		else if (usingItem((int)Items.bp2))
 		{
 			return item_bp2;
 		}
 
-		else if (usingItem(2))
+		else if (usingItem((int)Items.bp3))
 		{
 			return item_bp3;
 		}
 
-		else if (usingItem(3))
+		else if (usingItem((int)Items.bp4))
 		{
 			return item_bp4;
 		}
 
-		else if (usingItem(4))
+		else if (usingItem((int)Items.bp5))
 		{
 			return item_bp5;
 		}

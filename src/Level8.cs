@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Item order must match the order of the offsets and of the scene items passed to initItems.
-/// usingItem(0) is Key and usingItem(1) is Shelfkey.
 /// </summary>
 public class Level8 : LevelBase8
 {
@@ -307,7 +306,7 @@ public class Level8 : LevelBase8
                 CameraControls.takeItem<Items>(Items.Key);
                 solveQuest("GetKey");
             }
-            if (usingItem(1) && shelfKeyhole.hit)
+            if (usingItem((int)Items.Shelfkey) && shelfKeyhole.hit)
             {
                 CameraControls.removeUsedItem();
                 stampNow(shelfCover, 1);
@@ -319,7 +318,7 @@ public class Level8 : LevelBase8
                 item_shelfKey.visible = item_shelfKey.usable = item_chestKeyFloor.usable = true;
                 shelfKeyhole.usable = false;
             }
-            if (usingItem(1) && portalCoverKeyhole.hit)
+            if (usingItem((int)Items.Shelfkey) && portalCoverKeyhole.hit)
             {
                 CameraControls.removeUsedItem();
                 stampNow(portalCover, 1);
@@ -339,7 +338,7 @@ public class Level8 : LevelBase8
             }
             // The && chain short-circuits, so stampNow on the chest key is attempted only when the
             // key item is used on placeKey. The body runs only if that stamp returns true.
-            if (usingItem(0) && placeKey.hit && stampNow(chestKey, 2))
+            if (usingItem((int)Items.Key) && placeKey.hit && stampNow(chestKey, 2))
             {
                 portal.usable = true;
                 placeKey.usable = false;

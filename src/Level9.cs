@@ -286,19 +286,19 @@ public class Level9 : LevelBase9
 
             if (item_chestKeyPickup.focused)
             {
-                CameraControls.takeItem(item_chestKeyPickup, 1, true);
+                CameraControls.takeItem(item_chestKeyPickup, (int)Items.Key, true);
                 LevelBase.solveQuest("GetKey");
             }
 
             if (item_doorKey.focused)
             {
-                CameraControls.takeItem(item_doorKey, 0, true);
+                CameraControls.takeItem(item_doorKey, (int)Items.DoorKey, true);
                 LevelBase.solveQuest("GetScrew");
             }
 
             if (item_Sticks.focused)
             {
-                CameraControls.takeItem(item_Sticks, 2, true);
+                CameraControls.takeItem(item_Sticks, (int)Items.Sticks, true);
                 LevelBase.solveQuest("GetSticks");
             }
 
@@ -353,7 +353,7 @@ public class Level9 : LevelBase9
                     boxPuzzleNextHotspots[i] = getNextRotationHotspot4(boxPuzzle[i]);
             }
 
-            if (usingItem(0) && keyPlacement1.focused)
+            if (usingItem((int)Items.DoorKey) && keyPlacement1.focused)
             {
                 key.visible = true;
                 CameraControls.removeUsedItem();
@@ -396,7 +396,7 @@ public class Level9 : LevelBase9
             for (int i = 0; i < monolithRotationsWithSlots.Length; i++)
             {
                 // Placing sticks and moving to a new floor if stick is placed
-                if (usingItem(2) && monolithRotationsWithSlots[i].hit && canStickBePlaced(i))
+                if (usingItem((int)Items.Sticks) && monolithRotationsWithSlots[i].hit && canStickBePlaced(i))
                 {
                     // Get index for rotation on a monolith
                     if (!monolithRotationsWithSlots[i].name.Contains("static"))
@@ -428,7 +428,7 @@ public class Level9 : LevelBase9
                     }
                     // The sticks item is only used up on the last slot, so one sticks item can
                     // fill all seven slots, one floor at a time.
-                    if (i == 6 && usingItem(2))
+                    if (i == 6 && usingItem((int)Items.Sticks))
                     {
                         CameraControls.removeUsedItem();
                         LevelBase.solveQuest("UseSticks");
@@ -468,7 +468,7 @@ public class Level9 : LevelBase9
             }
 
             // Opens a portal and stops keyUsing loop
-            if (usingItem(1) && placeKey.hit)
+            if (usingItem((int)Items.Key) && placeKey.hit)
             {
                 // The portal only opens when the key insert is actually stamped, so the item is
                 // not used up when the stamp fails.
