@@ -435,15 +435,15 @@ public class CameraControls : MonoBehaviour {
                 obj.transform.SetParent(slot.transform, true);
                 obj.layer = LayerMask.NameToLayer("Item");
                 
-                ItemTransformOffset transform = new ItemTransformOffset(Vector3.zero, Quaternion.identity, Vector3.one);
+                ItemTransformOffset offset = new ItemTransformOffset(Vector3.zero, Quaternion.identity, Vector3.one);
                 // Items with no offset entry use the identity pose at unit scale.
                 if (itemIndex < LevelBase.itemTransforms.Length) {
-                    transform = LevelBase.itemTransforms[itemIndex];
+                    offset = LevelBase.itemTransforms[itemIndex];
                 }
 
-                obj.transform.localPosition = transform.position;
-                obj.transform.localRotation = transform.rotation;
-                obj.transform.localScale = transform.scale;
+                obj.transform.localPosition = offset.position;
+                obj.transform.localRotation = offset.rotation;
+                obj.transform.localScale = offset.scale;
             }
         }
 
@@ -889,12 +889,12 @@ public class CameraControls : MonoBehaviour {
         pointerData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
         List<RaycastResult> raycastResults = new List<RaycastResult>();
         EventSystem.current.RaycastAll (pointerData, raycastResults);
-        bool menuActive = raycastResults.Count > 0; 
+        bool pointerOverUi = raycastResults.Count > 0; 
 
-        float zoomInThreshold = escapeCamera.reference == null ? 0f : Vector3.Distance(escapeCamera.via[escapeCamera.via.Length - 1].gameObject.transform.position, transform.localPosition);
+        float remainingDistance = escapeCamera.reference == null ? 0f : Vector3.Distance(escapeCamera.via[escapeCamera.via.Length - 1].gameObject.transform.position, transform.localPosition);
         // While an action camera, walkthrough or note is showing, or during a long camera move
         // (more than 50 units left), all press, drag and release handling is skipped.
-        bool dragBarrier = actionCamera != null || WalkthroughSystem.isPlaying() || activeNote != null || InGameUI.note.gameObject.activeSelf || (cameraInTransition && zoomInThreshold > 50f);
+        bool dragBarrier = actionCamera != null || WalkthroughSystem.isPlaying() || activeNote != null || InGameUI.note.gameObject.activeSelf || (cameraInTransition && remainingDistance > 50f);
         Ray uiRay = GetComponent<Camera>().ScreenPointToRay(Input.mousePosition);
         Vector3 dragPosition = Vector3.zero;
         Vector3 dragPositionReal = Vector3.zero;
@@ -987,7 +987,7 @@ public class CameraControls : MonoBehaviour {
 
             draggingItemIndex = -1;
 
-            if (menuActive) {
+            if (pointerOverUi) {
                 Debug.Log(raycastResults[0]);
                 foreach (RaycastResult result in raycastResults) {
                     int resultIndex = Array.IndexOf(InGameUI.slots, result.gameObject);
@@ -1467,11 +1467,11 @@ public class CameraControls : MonoBehaviour {
             }
 
             if (escapeCamera.recenter) {
-                float alignTime = 150f;
+                float alignSpeed = 150f;
                 // The view turns back to zero at 150 degrees per second. The transition ends once
                 // both axes are close enough to zero.
-                escapeCamera.commitedAxisX = escapeCamera.axisX = Mathf.MoveTowards(escapeCamera.axisX, 0, Time.deltaTime * alignTime);
-                escapeCamera.commitedAxisY = escapeCamera.axisY = Mathf.MoveTowards(escapeCamera.axisY, 0, Time.deltaTime * alignTime);
+                escapeCamera.commitedAxisX = escapeCamera.axisX = Mathf.MoveTowards(escapeCamera.axisX, 0, Time.deltaTime * alignSpeed);
+                escapeCamera.commitedAxisY = escapeCamera.axisY = Mathf.MoveTowards(escapeCamera.axisY, 0, Time.deltaTime * alignSpeed);
                 
                 if (LevelBase.closeEnough(escapeCamera.axisX, 0f) && LevelBase.closeEnough(escapeCamera.axisY, 0f)) {
                     cameraInTransition = false;
@@ -1506,18 +1506,18 @@ public class CameraControls : MonoBehaviour {
                     // 0.5 units. A radius of 2 gives a scale of 0.25.
                     Vector3 objScale = Vector3.one * (1f / inventory[i].boundingSphere.radius * 0.5f);
 
-                    ItemTransformOffset transform = new ItemTransformOffset(Vector3.zero, Quaternion.identity, objScale);
+                    ItemTransformOffset offset = new ItemTransformOffset(Vector3.zero, Quaternion.identity, objScale);
                     if (inventory[i].itemId < LevelBase.itemTransforms.Length) {
-                        transform = LevelBase.itemTransforms[inventory[i].itemId];
+                        offset = LevelBase.itemTransforms[inventory[i].itemId];
                     }
                     
                     // A newly placed item eases from where it was picked up to its slot over 0.5
                     // s.
                     float pickupWeight = Mathf.SmoothStep(0, 1f, (Time.time - inventory[i].pickupTimestamp) * 2f);
                     Transform itemPositionTransform = inventory[i].gameObject.transform;
-                    itemPositionTransform.localPosition = Vector3.Lerp(inventory[i].originalPosition, transform.position, pickupWeight);
-                    itemPositionTransform.localRotation = transform.rotation;
-                    itemPositionTransform.localScale = Vector3.Lerp(inventory[i].originalScale, transform.scale, pickupWeight);
+                    itemPositionTransform.localPosition = Vector3.Lerp(inventory[i].originalPosition, offset.position, pickupWeight);
+                    itemPositionTransform.localRotation = offset.rotation;
+                    itemPositionTransform.localScale = Vector3.Lerp(inventory[i].originalScale, offset.scale, pickupWeight);
                 }
             }
 
@@ -1653,7 +1653,7 @@ public class CameraControls : MonoBehaviour {
             InGameUI.hintGlow.SetActive(false);
         }
 
-        WalkthroughSystem.update(transform, inventory, selectedItemIndex, fingerState, dragPosition, menuActive && downClickId == currentClickId);
+        WalkthroughSystem.update(transform, inventory, selectedItemIndex, fingerState, dragPosition, pointerOverUi && downClickId == currentClickId);
     }
 
     void OnGUI() {

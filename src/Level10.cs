@@ -448,21 +448,21 @@ public class Level10 : LevelBase10 {
 			}
 
 			// secret passage
-			var a = true;
-			var b = true;
-			var c = true;
+			var gMatch = true;
+			var hMatch = true;
+			var jMatch = true;
 			// A tile matches when it is down (< .1) where the hint is 1, or up (> .9) where the
 			// hint is -1, the opposite sense of the hint slots. gList is checked against row 2,
 			// hList against row 3, and jList against row 1. Row 0 (all 1) isn't used by any tile
 			// set.
 			for (var i = 0; i < 9; i++) {
-				a &= gList[i].current < .1f && hintMap[18 + i] == 1 || gList[i].current > .9f && hintMap[18 + i] == -1;
-				b &= hList[i].current < .1f && hintMap[27 + i] == 1 || hList[i].current > .9f && hintMap[27 + i] == -1;
-				c &= jList[i].current < .1f && hintMap[9 + i] == 1 || jList[i].current > .9f && hintMap[9 + i] == -1;
+				gMatch &= gList[i].current < .1f && hintMap[18 + i] == 1 || gList[i].current > .9f && hintMap[18 + i] == -1;
+				hMatch &= hList[i].current < .1f && hintMap[27 + i] == 1 || hList[i].current > .9f && hintMap[27 + i] == -1;
+				jMatch &= jList[i].current < .1f && hintMap[9 + i] == 1 || jList[i].current > .9f && hintMap[9 + i] == -1;
 			}
-			if (b && LevelBase.stampNow(doorLeft4, .5f, .2f)) CameraControls.showActionCamera(camLookC3, 1f);
-			if (c && LevelBase.stampNow(doorLeft, .5f, .2f)) CameraControls.showActionCamera(camLookC2, 1f);
-			if (a && LevelBase.stampNow(doorStraight, .5f, .2f)) CameraControls.showActionCamera(camLookC1, 1);
+			if (hMatch && LevelBase.stampNow(doorLeft4, .5f, .2f)) CameraControls.showActionCamera(camLookC3, 1f);
+			if (jMatch && LevelBase.stampNow(doorLeft, .5f, .2f)) CameraControls.showActionCamera(camLookC2, 1f);
+			if (gMatch && LevelBase.stampNow(doorStraight, .5f, .2f)) CameraControls.showActionCamera(camLookC1, 1);
 
 			// buttons animate back if not focused
 			if (!button.focused) LevelBase.stateOffset(button, -Time.deltaTime * 8, true);

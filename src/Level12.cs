@@ -237,35 +237,35 @@ public class Level12 : LevelBase12 {
 		//set the corresponding state
 		//(constantly poll state to move other elements with this one)
 		if(type == InteractionEventType.Drag || type == InteractionEventType.DragEnd) {
-			// A drag end counts as a flick, so the element keeps moving. A drag moves it only by
-			// the drag difference.
-			bool flick = (type == InteractionEventType.DragEnd);
+			// A drag moves the element by the drag difference, and the drag end commits it where
+			// the drag left it.
+			bool commit = (type == InteractionEventType.DragEnd);
 			// The elevator lever works only once the lift activator is almost fully pushed.
 			if(elevatorLever.focused && (liftActivator.current > 0.9f)) {
-				LevelBase.stateOffset(elevatorLever		,CameraControls.difference.y * 1f,flick);
+				LevelBase.stateOffset(elevatorLever		,CameraControls.difference.y * 1f,commit);
 			}
 			if(p1.focused) {
-				float progress = LevelBase.stateOffset(p1	,-CameraControls.difference.y * 0.95f,flick);
+				float progress = LevelBase.stateOffset(p1	,-CameraControls.difference.y * 0.95f,commit);
 				// p4 moves only while p1's progress is negative. For example, progress -0.4 moves
 				// p4 by 0.4 * 0.3 * 0.75 = 0.09.
 				LevelBase.stateOffset(p4	,Mathf.Abs(Mathf.Max(0,-progress)) * 0.3f * 0.75f,true);
 			}
 			if(liftActivator.focused) {
 				if(rock.current > 0.7f) {
-					LevelBase.stateOffset(liftActivator	,-CameraControls.difference.x *0.5f,flick);
+					LevelBase.stateOffset(liftActivator	,-CameraControls.difference.x *0.5f,commit);
 				}
 			}
 			if(hand1.focused) {
-				LevelBase.stateOffset(hand1	,-CameraControls.difference.x *0.5f,flick);
+				LevelBase.stateOffset(hand1	,-CameraControls.difference.x *0.5f,commit);
 			}
 			if(hand2.focused) {
-				LevelBase.stateOffset(hand2	,-CameraControls.difference.x *0.5f,flick);
+				LevelBase.stateOffset(hand2	,-CameraControls.difference.x *0.5f,commit);
 			}
 			if(hand3.focused) {
-				LevelBase.stateOffset(hand3	,-CameraControls.difference.x *0.5f,flick);
+				LevelBase.stateOffset(hand3	,-CameraControls.difference.x *0.5f,commit);
 			}
 			if(leftRaiserP.focused) {
-				float progress = LevelBase.stateOffset(leftRaiserP	,-CameraControls.difference.y * 0.95f,flick);
+				float progress = LevelBase.stateOffset(leftRaiserP	,-CameraControls.difference.y * 0.95f,commit);
 				if(raiserLeft.visible) {
 					// Pushing the left panel lifts the rock only while the raiser is fitted. The
 					// scale is 0.15 * 0.75 = 0.1125.
@@ -273,23 +273,23 @@ public class Level12 : LevelBase12 {
 				}
 			}
 			if(topP.focused) {
-				float progress = LevelBase.stateOffset(topP		,-CameraControls.difference.y * 0.95f,flick);
+				float progress = LevelBase.stateOffset(topP		,-CameraControls.difference.y * 0.95f,commit);
 				if(raiserTop.visible) {
 					LevelBase.stateOffset(raiserTop,Mathf.Abs(Mathf.Max(0,-progress)) * 0.15f * 0.75f,true);
 				}
 			}
 			if(leftRaiserP.focused && raiserLeft.visible) {
-				float progress = LevelBase.stateOffset(leftRaiserP	,-CameraControls.difference.y * 0.95f,flick);
+				float progress = LevelBase.stateOffset(leftRaiserP	,-CameraControls.difference.y * 0.95f,commit);
 				LevelBase.stateOffset(rock	,Mathf.Abs(Mathf.Max(0,-progress)) * 0.15f * 0.75f,true);
 			}
 			for(int i = 0; i < spinners.Length; i++) {
 				if(spinners[i].focused) {
 					// Spinners follow a diagonal drag. Left and up both count as positive.
-					LevelBase.stateOffset(spinners[i],-CameraControls.difference.x*0.4f + CameraControls.difference.y*0.4f,flick);
+					LevelBase.stateOffset(spinners[i],-CameraControls.difference.x*0.4f + CameraControls.difference.y*0.4f,commit);
 				}
 			}
 			if(topLever.focused) {
-				LevelBase.stateOffset(topLever	,CameraControls.difference.y *0.5f,flick);
+				LevelBase.stateOffset(topLever	,CameraControls.difference.y *0.5f,commit);
 				// The holder slides only while the top raiser is high enough, or while the lever
 				// is almost released.
 				if(raiserTop.current > 0.74f || topLever.current < 0.1f) {

@@ -813,22 +813,22 @@ public class Level13 : LevelBase13{
 			// so these case labels must match those object names.
 			if(CameraControls.cameraStack.Count > 0){
 				string camName = CameraControls.cameraStack[CameraControls.cameraStack.Count - 1].reference.name;
-				int newCurrentIndex;
+				int targetSolved;
 				int newCurrentElementIndex;
 				bool didCommit = true;
 				switch(camName){
 				case "camk1":
-					newCurrentIndex = handleKnightPuzzle(k1GlowElements, k1Elements, out newCurrentElementIndex, k1TargetElements, k1TargetElementsHints);
-					if(newCurrentIndex != -1){
-						k1TargetElementsHints[newCurrentIndex].visible = false;
+					targetSolved = handleKnightPuzzle(k1GlowElements, k1Elements, out newCurrentElementIndex, k1TargetElements, k1TargetElementsHints);
+					if(targetSolved != -1){
+						k1TargetElementsHints[targetSolved].visible = false;
 
 						// Any target before the last only advances the hint: the next hint is
 						// shown and its inactive marker is hidden. Only the last target reaches
 						// the didCommit branch. With a single target, as on k1 and k3, the empty
 						// inactive array is never indexed.
-						if(newCurrentIndex < k1TargetElementsHints.Length - 1){
-							k1TargetElementsHints[newCurrentIndex + 1].visible = true;
-							k1TargetElementsHintsInactive[newCurrentIndex].visible = false;
+						if(targetSolved < k1TargetElementsHints.Length - 1){
+							k1TargetElementsHints[targetSolved + 1].visible = true;
+							k1TargetElementsHintsInactive[targetSolved].visible = false;
 							didCommit = false;
 						}
 						if(didCommit){
@@ -850,7 +850,7 @@ public class Level13 : LevelBase13{
 
 						k1CurrentElement = k1Elements[newCurrentElementIndex];
 						k1CurrentElement.visible = true;
-						if(!didCommit || newCurrentIndex == -1)
+						if(!didCommit || targetSolved == -1)
 						setGlowingPiecesknightBoard(newCurrentElementIndex + 1, k1GlowElements, k1Elements, k1TargetElementsHintsInactive, k1TargetElements);
 					}
 					break;
@@ -858,13 +858,13 @@ public class Level13 : LevelBase13{
 					// Board k2 stays inert until board k1 has opened the puzzle cover lid.
 					if(!wasStamped(LevelBase13.puzzleCoverLid))
 						break;
-                    newCurrentIndex = handleKnightPuzzle(k2GlowElements, k2Elements, out newCurrentElementIndex, k2TargetElements, k2TargetElementsHints);
-					if(newCurrentIndex != -1){
-						k2TargetElementsHints[newCurrentIndex].visible = false;
+                    targetSolved = handleKnightPuzzle(k2GlowElements, k2Elements, out newCurrentElementIndex, k2TargetElements, k2TargetElementsHints);
+					if(targetSolved != -1){
+						k2TargetElementsHints[targetSolved].visible = false;
 
-						if(newCurrentIndex < k2TargetElementsHints.Length - 1){
-							k2TargetElementsHints[newCurrentIndex + 1].visible = true;
-							k2TargetElementsHintsInactive[newCurrentIndex].visible = false;
+						if(targetSolved < k2TargetElementsHints.Length - 1){
+							k2TargetElementsHints[targetSolved + 1].visible = true;
+							k2TargetElementsHintsInactive[targetSolved].visible = false;
 							didCommit = false;
 						}
 						if(didCommit){
@@ -882,18 +882,18 @@ public class Level13 : LevelBase13{
 
 						k2CurrentElement = k2Elements[newCurrentElementIndex];
 						k2CurrentElement.visible = true;
-						if(!didCommit || newCurrentIndex == -1)
+						if(!didCommit || targetSolved == -1)
 						setGlowingPiecesknightBoard(newCurrentElementIndex + 1, k2GlowElements, k2Elements, k2TargetElementsHintsInactive, k2TargetElements);
 					}
 					break;
 				case "camk3":
-					newCurrentIndex = handleKnightPuzzle(k3GlowElements, k3Elements, out newCurrentElementIndex, k3TargetElements, k3TargetElementsHints);
-					if(newCurrentIndex != -1){
-						k3TargetElementsHints[newCurrentIndex].visible = false;
+					targetSolved = handleKnightPuzzle(k3GlowElements, k3Elements, out newCurrentElementIndex, k3TargetElements, k3TargetElementsHints);
+					if(targetSolved != -1){
+						k3TargetElementsHints[targetSolved].visible = false;
 
-						if(newCurrentIndex < k3TargetElementsHints.Length - 1){
-							k3TargetElementsHints[newCurrentIndex + 1].visible = true;
-							k3TargetElementsHintsInactive[newCurrentIndex].visible = false;
+						if(targetSolved < k3TargetElementsHints.Length - 1){
+							k3TargetElementsHints[targetSolved + 1].visible = true;
+							k3TargetElementsHintsInactive[targetSolved].visible = false;
 							didCommit = false;
 						}
 						if(didCommit){
@@ -922,20 +922,20 @@ public class Level13 : LevelBase13{
 						
 						k3CurrentElement = k3Elements[newCurrentElementIndex];
 						k3CurrentElement.visible = true;
-						if(!didCommit || newCurrentIndex == -1)
+						if(!didCommit || targetSolved == -1)
 							setGlowingPiecesknightBoard(newCurrentElementIndex + 1, k3GlowElements, k3Elements, k3TargetElementsHintsInactive, k3TargetElements);
 					}
 					break;
 			    case "camk4":
-			         newCurrentIndex = handleKnightPuzzle(k4GlowElements, k4Elements, out newCurrentElementIndex, k4TargetElements, k4TargetElementsHints);
-			         if (newCurrentIndex != -1)
+			         targetSolved = handleKnightPuzzle(k4GlowElements, k4Elements, out newCurrentElementIndex, k4TargetElements, k4TargetElementsHints);
+			         if (targetSolved != -1)
 			         {
-			             k4TargetElementsHints[newCurrentIndex].visible = false;
+			             k4TargetElementsHints[targetSolved].visible = false;
 
-			             if (newCurrentIndex < k4TargetElementsHints.Length - 1)
+			             if (targetSolved < k4TargetElementsHints.Length - 1)
 			             {
-			                 k4TargetElementsHints[newCurrentIndex + 1].visible = true;
-			                 k4TargetElementsHintsInactive[newCurrentIndex].visible = false;
+			                 k4TargetElementsHints[targetSolved + 1].visible = true;
+			                 k4TargetElementsHintsInactive[targetSolved].visible = false;
 			                 didCommit = false;
 			             }
 			             if (didCommit)
@@ -966,7 +966,7 @@ public class Level13 : LevelBase13{
 
 			             k4CurrentElement = k4Elements[newCurrentElementIndex];
 			             k4CurrentElement.visible = true;
-			             if (!didCommit || newCurrentIndex == -1)
+			             if (!didCommit || targetSolved == -1)
 			                 setGlowingPiecesknightBoard(newCurrentElementIndex + 1, k4GlowElements, k4Elements, k4TargetElementsHintsInactive, k4TargetElements);
 			         }
 			         break;
@@ -1137,7 +1137,7 @@ public class Level13 : LevelBase13{
 	/// 12, 16, 22, 26, 28 and 30. 16 is dropped because it is on the same row, and 22 and above are
 	/// off the board, so 8, 10 and 12 glow.
 	/// </summary>
-	public static void setGlowingPiecesknightBoard(int currentElementNumber, Element[] glowElements, Element[] kElements, Element[] targetLevelsHintsInactives, Element[] targetElements){
+	public static void setGlowingPiecesknightBoard(int currentElementNumber, Element[] glowElements, Element[] kElements, Element[] targetElementsHintsInactive, Element[] targetElements){
 		for(int i = 0; i < glowElements.Length; i++){
 			if(glowElements[i] != null)
 				glowElements[i].visible = false;
@@ -1170,26 +1170,26 @@ public class Level13 : LevelBase13{
 				// Cell numbers are 1-based, so the array index is the number minus 1. Null slots
 				// are holes in the board (k3 and k4) and never glow.
 				if(potentialIndexes[i] > 0 && potentialIndexes[i] <= glowElements.Length && glowElements[potentialIndexes[i] - 1] != null){
-					bool didAdd = false;
+					bool isTarget = false;
 					for(int j = 0; j < targetElements.Length; j++){
 						if(kElements[potentialIndexes[i] - 1] == targetElements[j] ){
-							didAdd = true;
-							bool allow = true;
+							isTarget = true;
+							bool blocked = true;
 							// The first target may always glow. Target j only glows once its
 							// inactive hint, stored at j-1, has been hidden, meaning target j-1
 							// was reached.
 							if(j == 0){
-								allow = false;
+								blocked = false;
 							}else{
-								allow = targetLevelsHintsInactives[j-1].visible;
+								blocked = targetElementsHintsInactive[j-1].visible;
 							}
 
-							if(!allow){
+							if(!blocked){
 								glowElements[potentialIndexes[i] - 1].visible = true;
 							}
 						}
 					}
-					if(!didAdd){
+					if(!isTarget){
 						glowElements[potentialIndexes[i] - 1].visible = true;
 					}
 				}
@@ -1243,38 +1243,38 @@ public class Level13 : LevelBase13{
 	/// away) does nothing.
 	/// </summary>
 	static void setNextRObjectHotspot(int rotationIndex){
-		int element1Index = -1;
+		int pieceIndex = -1;
 		if(closeEnough(rObjects[rotationIndex].current, 0, 0.01f)){
-			element1Index = 2;
+			pieceIndex = 2;
 		}
 		if(closeEnough(rObjects[rotationIndex].current, 0.5f, 0.01f)){
-			element1Index = 1;
+			pieceIndex = 1;
 		}
 		if(closeEnough(rObjects[rotationIndex].current, 1f, 0.01f)){
-			element1Index = 0;
+			pieceIndex = 0;
 		}
 
-		if(element1Index == -1)
+		if(pieceIndex == -1)
 			return;
 
 		Hotspot hotSpot = null;
 		switch(rotationIndex){
 		case 0:
-			hotSpot = getHotspot4(r1Objects[element1Index]);
+			hotSpot = getHotspot4(r1Objects[pieceIndex]);
 			if(hotSpot != null){
-				r1ObjectNextHotspots[element1Index] = hotSpot;
+				r1ObjectNextHotspots[pieceIndex] = hotSpot;
 			}
 			break;
 		case 1:
-			hotSpot = getHotspot4(r2Objects[element1Index]);
+			hotSpot = getHotspot4(r2Objects[pieceIndex]);
 			if(hotSpot != null){
-				r2ObjectNextHotspots[element1Index] = hotSpot;
+				r2ObjectNextHotspots[pieceIndex] = hotSpot;
 			}
 			break;
 		case 2:
-			hotSpot = getHotspot4(r3Objects[element1Index]);
+			hotSpot = getHotspot4(r3Objects[pieceIndex]);
 			if(hotSpot != null){
-				r3ObjectNextHotspots[element1Index] = hotSpot;
+				r3ObjectNextHotspots[pieceIndex] = hotSpot;
 			}
 			break;
 		}

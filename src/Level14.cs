@@ -669,36 +669,36 @@ public class Level14 : LevelBase14
 
 		// Values are rounded to two decimals before they are compared, because current is
 		// accumulated by deltaTime and only snapped, so raw equality with 0.33 would be fragile.
-		float index1 = (float)Math.Round(m2r1.current, 2);
-		float index2 = (float)Math.Round(m2r2.current, 2);
-		float index3 = (float)Math.Round(m3r1.current, 2);
-		float index4 = (float)Math.Round(m3r2.current, 2);
-		float index5 = (float)Math.Round(m4r1.current, 2);
-		float index6 = (float)Math.Round(m4r2.current, 2);
+		float m2r1Rounded = (float)Math.Round(m2r1.current, 2);
+		float m2r2Rounded = (float)Math.Round(m2r2.current, 2);
+		float m3r1Rounded = (float)Math.Round(m3r1.current, 2);
+		float m3r2Rounded = (float)Math.Round(m3r2.current, 2);
+		float m4r1Rounded = (float)Math.Round(m4r1.current, 2);
+		float m4r2Rounded = (float)Math.Round(m4r2.current, 2);
 
 		// Each ring must rest at 0 or near 0.33. The raw current is tested against 0, while the
 		// rounded value is tested against 0.33.
-		if (m2r1.current != 0 && index1 != 0.33f)
+		if (m2r1.current != 0 && m2r1Rounded != 0.33f)
 		{
 			correct = false;
 		}
-		else if (m2r2.current != 0 && index2 != 0.33f)
+		else if (m2r2.current != 0 && m2r2Rounded != 0.33f)
 		{
 			correct = false;
 		}
-		else if (m3r1.current != 0 && index3 != 0.33f)
+		else if (m3r1.current != 0 && m3r1Rounded != 0.33f)
 		{
 			correct = false;
 		}
-		else if (m3r2.current != 0 && index4 != 0.33f)
+		else if (m3r2.current != 0 && m3r2Rounded != 0.33f)
 		{
 			correct = false;
 		}
-		else if (m4r1.current != 0 && index5 != 0.33f)
+		else if (m4r1.current != 0 && m4r1Rounded != 0.33f)
 		{
 			correct = false;
 		}
-		else if (m4r2.current != 0 && index6 != 0.33f)
+		else if (m4r2.current != 0 && m4r2Rounded != 0.33f)
 		{
 			correct = false;
 		}
@@ -706,32 +706,32 @@ public class Level14 : LevelBase14
 		// Each machine's two rings must also differ, so in every pair one ring is at 0 and the
 		// other at 0.33. The quest is solved once only, guarded by solvedWind2, while the method
 		// keeps being polled every Update.
-		if (correct && index1 != index2 && index3 != index4 && index5 != index6 && !solvedWind2)
+		if (correct && m2r1Rounded != m2r2Rounded && m3r1Rounded != m3r2Rounded && m4r1Rounded != m4r2Rounded && !solvedWind2)
 		{
 			solvedWind2 = true;
 			solveQuest("SolveWind2");
 		}
 
-		return correct && index1 != index2 && index3 != index4 && index5 != index6;
+		return correct && m2r1Rounded != m2r2Rounded && m3r1Rounded != m3r2Rounded && m4r1Rounded != m4r2Rounded;
 	}
 
 	static bool checkIfMachine1Correct()
 	{
 		bool correct = true;
 
-		float index1 = (float)Math.Round(m1r1.current, 2);
-		float index2 = (float)Math.Round(m1r2.current, 2);
+		float m1r1Rounded = (float)Math.Round(m1r1.current, 2);
+		float m1r2Rounded = (float)Math.Round(m1r2.current, 2);
 		// Machine 1 accepts 0 or 0.83 per ring, and the two rings must differ. Only m1r1 and m1r2
 		// are read here, out of the eight laserr elements.
-		if (index1 != 0 && index1 != 0.83f)
+		if (m1r1Rounded != 0 && m1r1Rounded != 0.83f)
 		{
 			correct = false;
 		}
-		else if (index2 != 0 && index2 != 0.83f)
+		else if (m1r2Rounded != 0 && m1r2Rounded != 0.83f)
 		{
 			correct = false;
 		}
 
-		return correct && index1 != index2;
+		return correct && m1r1Rounded != m1r2Rounded;
 	}
 }

@@ -433,9 +433,9 @@ public class Level15 : LevelBase15 {
 					}
 				}
 			} else {
-				bool can1 = true;
-				bool can2 = true;
-				bool can3 = true;
+				bool matchesCorrect = true;
+				bool matchesSecret = true;
+				bool matchesSecret2 = true;
 				// Placing in a filled slot first hands back the old pie, then replaces it. The
 				// correctness checks run over all slots after any placement in the same loop.
 				for (int i = 0; i < placed.Length; i++) {
@@ -453,15 +453,15 @@ public class Level15 : LevelBase15 {
 						Debug.Log("placed[" + i + "] = " + placed[i]);
 					}
 					if (placed[i] != correctPlaced[i])
-						can1 = false;
+						matchesCorrect = false;
 					if (placed[i] != correctPlacedSecret[i])
-						can2 = false;
+						matchesSecret = false;
 					if (placed[i] != correctPlacedSecret2[i])
-						can3 = false;
+						matchesSecret2 = false;
 				}
 				// The stampNow guard keeps the door, camera, particles and quest to the first time
 				// the layout matches.
-				if (can1) { // real
+				if (matchesCorrect) { // real
 					if (LevelBase.stampNow(closed1, 1f, 0f, false)) {
 						LevelBase.stampNow(closed2, 1f, 0f, false);
 						CameraControls.showActionCamera(camActionDoorOpen, 1.5f, 0f);
@@ -469,7 +469,7 @@ public class Level15 : LevelBase15 {
 						LevelBase.solveQuest("OpenClosed");
 					}
 				}
-				if (can2 || can3) { // secrets
+				if (matchesSecret || matchesSecret2) { // secrets
 					if (LevelBase.stampNow(flap, 1f, 0.5f, false)) {
 						CameraControls.showActionCamera(camDeviceB, 2f, 0.25f);
 						note3.usable = true;

@@ -680,9 +680,9 @@ public class Level17 : LevelBase17
 		// p5
 		p5Lid.soundSlide = new Sound (AudioLib.stoneCaseSlide, true, 50f, 100f, 0.6f);
 		p5start.soundSlide = new Sound (AudioLib.stoneSlide, true, 0, 3, 1);
-		foreach (Element[] l5 in p5) {
-			foreach (Element l6 in l5) {
-				l6.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
+		foreach (Element[] row in p5) {
+			foreach (Element button in row) {
+				button.soundActivate = new Sound (AudioLib.stoneClick, false, 50f, 70f, 1f);
 			}
 		}
 		p5a1.soundActivate = new Sound (AudioLib.lightSignalLong, 0.3f);
@@ -979,17 +979,17 @@ public class Level17 : LevelBase17
 					// targetSolved is the index of the target just reached, or -1. toChange is the
 					// square index the piece moves to, or -1.
 					targetSolved = Level13.handleKnightPuzzle (k1GlowElements, k1Elements, out toChange, k1TargetElements, k1TargetElementsHints);
-					bool active0 = true;
+					bool k1Solved = true;
 					if (targetSolved != -1) {
 						k1TargetElementsHints [targetSolved].visible = false;
-						// Moving past the last target leaves active0 true, and that branch
+						// Moving past the last target leaves k1Solved true, and that branch
 						// finishes the board.
 						if (targetSolved < k1TargetElementsHints.Length - 1) {
 							k1TargetElementsHints [targetSolved + 1].visible = true;
 							k1TargetElementsHintsInactive [targetSolved].visible = false;
-							active0 = false;
+							k1Solved = false;
 						}
-						if (active0) {
+						if (k1Solved) {
 							for (int i = 0; i < k1GlowElements.Length; i++) {
 								k1GlowElements [i].visible = false;
 							}
@@ -1004,7 +1004,7 @@ public class Level17 : LevelBase17
 						k1CurrentElement.visible = true;
 						// After the final target, the glow is left off rather than recalculated
 						// from the new square.
-						if (!active0 || targetSolved ==  -1) {
+						if (!k1Solved || targetSolved ==  -1) {
 							Level13.setGlowingPiecesknightBoard (toChange + 1, k1GlowElements, k1Elements, k1TargetElementsHintsInactive, k1TargetElements);
 						}
 					}
@@ -1019,15 +1019,15 @@ public class Level17 : LevelBase17
 						return;
 					}
 					targetSolved = Level13.handleKnightPuzzle (k2GlowElements, k2Elements, out toChange, k2TargetElements, k2TargetElementsHints);
-					bool active1 = true;
+					bool k2Solved = true;
 					if (targetSolved != -1) {
 						k2TargetElementsHints [targetSolved].visible = false;
 						if (targetSolved < k2TargetElementsHints.Length - 1) {
 							k2TargetElementsHints [targetSolved + 1].visible = true;
 							k2TargetElementsHintsInactive [targetSolved].visible = false;
-							active1 = false;
+							k2Solved = false;
 						}
-						if (active1) {
+						if (k2Solved) {
 							for (int i = 0; i < k2GlowElements.Length; i++) {
 								if (k2GlowElements [i] != null) {
 									k2GlowElements [i].visible = false;
@@ -1047,7 +1047,7 @@ public class Level17 : LevelBase17
 						k2CurrentElement.visible = false;
 						k2CurrentElement = k2Elements [toChange];
 						k2CurrentElement.visible = true;
-						if (!active1 || targetSolved ==  -1) {
+						if (!k2Solved || targetSolved ==  -1) {
 							Level13.setGlowingPiecesknightBoard (toChange + 1, k2GlowElements, k2Elements, k2TargetElementsHintsInactive, k2TargetElements);
 						}
 					}
@@ -1059,15 +1059,15 @@ public class Level17 : LevelBase17
 						return;
 					}
 					targetSolved = Level13.handleKnightPuzzle (k3GlowElements, k3Elements, out toChange, k3TargetElements, k3TargetElementsHints);
-					bool active2 = true;
+					bool k3Solved = true;
 					if (targetSolved != -1) {
 						k3TargetElementsHints [targetSolved].visible = false;
 						if (targetSolved < k3TargetElementsHints.Length - 1) {
 							k3TargetElementsHints [targetSolved + 1].visible = true;
 							k3TargetElementsHintsInactive [targetSolved].visible = false;
-							active2 = false;
+							k3Solved = false;
 						}
-						if (active2) {
+						if (k3Solved) {
 							for (int i = 0; i < k3GlowElements.Length; i++) {
 								if (k3GlowElements [i] != null) {
 									k3GlowElements [i].visible = false;
@@ -1085,7 +1085,7 @@ public class Level17 : LevelBase17
 						k3CurrentElement.visible = false;
 						k3CurrentElement = k3Elements [toChange];
 						k3CurrentElement.visible = true;
-						if (!active2 || targetSolved ==  -1) {
+						if (!k3Solved || targetSolved ==  -1) {
 							Level13.setGlowingPiecesknightBoard (toChange + 1, k3GlowElements, k3Elements, k3TargetElementsHintsInactive, k3TargetElements);
 						}
 					}
@@ -1094,15 +1094,15 @@ public class Level17 : LevelBase17
 
 				case "camChessPuzzle2":
 					targetSolved = Level13.handleKnightPuzzle (k4GlowElements, k4Elements, out toChange, k4TargetElements, k4TargetElementsHints);
-					bool active3 = true;
+					bool k4Solved = true;
 					if (targetSolved != -1) {
 						k4TargetElementsHints [targetSolved].visible = false;
 						if (targetSolved < k4TargetElementsHints.Length - 1) {
 							k4TargetElementsHints [targetSolved + 1].visible = true;
 							k4TargetElementsHintsInactive [targetSolved].visible = false;
-							active3 = false;
+							k4Solved = false;
 						}
-						if (active3) {
+						if (k4Solved) {
 							for (int i = 0; i < k4GlowElements.Length; i++) {
 								if (k4GlowElements [i] != null) {
 									k4GlowElements [i].visible = false;
@@ -1117,7 +1117,7 @@ public class Level17 : LevelBase17
 						k4CurrentElement.visible = false;
 						k4CurrentElement = k4Elements [toChange];
 						k4CurrentElement.visible = true;
-						if (!active3 || targetSolved ==  -1) {
+						if (!k4Solved || targetSolved ==  -1) {
 							Level13.setGlowingPiecesknightBoard (toChange + 1, k4GlowElements, k4Elements, k4TargetElementsHintsInactive, k4TargetElements);
 						}
 					}

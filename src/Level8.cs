@@ -482,28 +482,28 @@ public class Level8 : LevelBase8
                 }
             }
 
-            // Both balls must agree on the same slot. laserVisible is cleared when that beam is
+            // Both balls must agree on the same slot. laserUnlit is cleared when that beam is
             // already lit, so an aimed pair held in place does not restart the timer and action
             // camera every frame.
             if (rightHit == leftHit && rightHit != LaserHit.None)
             {
-                bool laserVisible = true;
+                bool laserUnlit = true;
                 switch (rightHit)
                 {
                     case LaserHit.First:
-                        if (laserFirst.visible) laserVisible = false;
+                        if (laserFirst.visible) laserUnlit = false;
                         break;
                     case LaserHit.Second:
-                        if (laserSecond.visible) laserVisible = false;
+                        if (laserSecond.visible) laserUnlit = false;
                         break;
                     case LaserHit.Third:
-                        if (laserThird.visible) laserVisible = false;
+                        if (laserThird.visible) laserUnlit = false;
                         break;
                     case LaserHit.Fourth:
-                        if (laserFourth.visible) laserVisible = false;
+                        if (laserFourth.visible) laserUnlit = false;
                         break;
                 }
-                if (laserVisible && dFrontLasers == -1)
+                if (laserUnlit && dFrontLasers == -1)
                 {
                     stampTimer(ref dFrontLasers);
                     CameraControls.showActionCamera(camFinalRing, 2);

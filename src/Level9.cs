@@ -21,7 +21,7 @@ public class Level9 : LevelBase9
     private static Element[] monolithRotationsWithSlots = null;
     private static Element[] allPlacedSticks = null;
     private static Element[] floorCameras = null;
-    private static Hotspot[] monolithRotationsNextHotsposts = null;
+    private static Hotspot[] monolithRotationsNextHotspots = null;
     private static Hotspot monolithButtonsNextHotspot = null;
     private static Element currentRotationsCamera = null;
 
@@ -99,7 +99,7 @@ public class Level9 : LevelBase9
 
         rotationPuzzleNextHotspots = new Hotspot[4];
         boxPuzzleNextHotspots = new Hotspot[6];
-        monolithRotationsNextHotsposts = new Hotspot[18];
+        monolithRotationsNextHotspots = new Hotspot[18];
         boxPuzzle = new Element[] { rotationPuzzleOne, rotationPuzzleTwo, rotationPuzzleThree,
                                     rotationPuzzleFour, rotationPuzzleFive, rotationPuzzleSix };
         foreach (Element e in boxPuzzle)
@@ -370,14 +370,14 @@ public class Level9 : LevelBase9
 
                 // A button does nothing while its rotation already holds a placed stick, or while
                 // that rotation is still turning toward its next hotspot.
-                if (monolithButtons[i].focused && !monolithRotationsWithPlacedSticks.Contains(dependIndex) && monolithRotationsNextHotsposts[i] == null)
+                if (monolithButtons[i].focused && !monolithRotationsWithPlacedSticks.Contains(dependIndex) && monolithRotationsNextHotspots[i] == null)
                 {
                     LevelBase.stampNow(monolithButtons[i], monolithButtons[i].current < 0.5f ? 1 : -1, 0);
                     // Index 7 is monolith8: its button still toggles, but the monolith itself is
                     // never given a next hotspot, so it never turns.
                     if (i != 7)
                     {
-                        monolithRotationsNextHotsposts[i] = getNextRotationHotspot4(monolithRotations[i]);
+                        monolithRotationsNextHotspots[i] = getNextRotationHotspot4(monolithRotations[i]);
                         // Indices 0 to 11 are monolith1 to monolith12 and use the lower action
                         // camera; indices 12 and up are monolith16 to monolith21 and use the upper
                         // one.
@@ -679,9 +679,9 @@ public class Level9 : LevelBase9
 
         for (int i = 0; i < monolithRotations.Length; i++)
         {
-            if (monolithRotationsNextHotsposts[i] != null)
+            if (monolithRotationsNextHotspots[i] != null)
             {
-                LevelBase.moveTowardsHotspot(monolithRotations[i], monolithRotationsNextHotsposts[i], 0.5f * Time.deltaTime);
+                LevelBase.moveTowardsHotspot(monolithRotations[i], monolithRotationsNextHotspots[i], 0.5f * Time.deltaTime);
 
                 if ((monolithRotations[i].current * 100) % 25 == 0)
                 {
@@ -689,7 +689,7 @@ public class Level9 : LevelBase9
                     {
                         monolithRotations[i].current = 0;
                     }
-                    monolithRotationsNextHotsposts[i] = null;
+                    monolithRotationsNextHotspots[i] = null;
                 }
             }
         }

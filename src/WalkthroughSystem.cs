@@ -215,14 +215,14 @@ public class WalkthroughSystem
     /// <summary>
     /// Fixed point with 1/128 steps, with a range of about ±256.
     /// </summary>
-    private static short animateToToShort(float timestamp)
+    private static short animateToToShort(float animateTo)
     {
-        return (short)(timestamp * 128.0f);
+        return (short)(animateTo * 128.0f);
     }
 
-    private static float animateToFromShort(short timestamp)
+    private static float animateToFromShort(short animateTo)
     {
-        return (float)timestamp / 128.0f;
+        return (float)animateTo / 128.0f;
     }
 
     /// <summary>
