@@ -1788,12 +1788,15 @@ public class CameraControls : MonoBehaviour {
                     }
                     
                     if (escapeCamera.reference.cameraType == CameraType.LookX50 || escapeCamera.reference.cameraType == CameraType.LookX100 || escapeCamera.reference.cameraType == CameraType.LookX200 || escapeCamera.reference.cameraType == CameraType.LookX180) {
-                        // The clamp is 25 for LookX50, 50 for LookX100, 90 for LookX180 and 100 for LookX200. The
-                        // drag is scaled by 20 and added to the committed offset, which is only
-                        // updated on DragEnd.
-                        float maxAmount = escapeCamera.reference.cameraType == CameraType.LookX100 ? 50f : escapeCamera.reference.cameraType == CameraType.LookX180 ? 90f : 100f;
+                        // The clamp is 25 for LookX50, 50 for LookX100, 90 for LookX180 and 100 for
+                        // LookX200. The drag is scaled by 20 and added to the committed offset, which
+                        // is only updated on DragEnd.
+                        float maxAmount = escapeCamera.reference.cameraType == CameraType.LookX100 ? 50f : 100f;
                         if (escapeCamera.reference.cameraType == CameraType.LookX50) {
                             maxAmount = 25f;
+                        }
+                        if (escapeCamera.reference.cameraType == CameraType.LookX180) {
+                            maxAmount = 90f;
                         }
                         escapeCamera.axisX = Mathf.Clamp(escapeCamera.commitedAxisX + difference.x * 20f, -maxAmount, maxAmount);
                         if (type == InteractionEventType.DragEnd) {
@@ -1805,9 +1808,10 @@ public class CameraControls : MonoBehaviour {
 
                     end: { }
 
-                    if (escapeCamera.reference.cameraType == CameraType.LookYP40 || escapeCamera.reference.cameraType == CameraType.LookY180) {
+                    bool lookY180 = escapeCamera.reference.cameraType == CameraType.LookY180;
+                    if (escapeCamera.reference.cameraType == CameraType.LookYP40 || lookY180) {
                         // Vertical look is limited to between 0 and 40 degrees (-90 and 90 for LookY180).
-                        escapeCamera.axisY = Mathf.Clamp(escapeCamera.commitedAxisY + difference.y * 20f, escapeCamera.reference.cameraType == CameraType.LookY180 ? -90f : 0f, escapeCamera.reference.cameraType == CameraType.LookY180 ? 90f : 40f);
+                        escapeCamera.axisY = Mathf.Clamp(escapeCamera.commitedAxisY + difference.y * 20f, lookY180 ? -90f : 0f, lookY180 ? 90f : 40f);
                         if (type == InteractionEventType.DragEnd) {
                             escapeCamera.commitedAxisY = escapeCamera.axisY;
                         } else {

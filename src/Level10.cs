@@ -413,8 +413,8 @@ public class Level10 : LevelBase10 {
 		}
 		if (type == InteractionEventType.Update) {
 			// blinks off after signaling
-			foreach (var blink in blinkShortList) if (blink.current == 1) LevelBase.stampNow(blink, -3);
-			foreach (var blink in blinkLongList) if (blink.current == 1) LevelBase.stampNow(blink, -3);
+			foreach (var b in blinkShortList) if (b.current == 1) LevelBase.stampNow(b, -3);
+			foreach (var b in blinkLongList) if (b.current == 1) LevelBase.stampNow(b, -3);
 
 			// gate2 state control
 			if (!gate2Proxy.focused && gate2.current > .5f) {
